@@ -6,7 +6,6 @@ using System.Text;
 using System.Security.Cryptography;
 using System.Data.OleDb;
 using System.Management;
-using NetFwTypeLib;
 
 namespace UPSConsoleApplication
 {

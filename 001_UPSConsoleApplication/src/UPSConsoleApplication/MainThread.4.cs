@@ -6,7 +6,7 @@ using System.ServiceProcess;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.IO; 
-using Net;
+using UPSConsoleApplication.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Data.OleDb;

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Timers;
-using UPSConsoleApplication.ConfigurationService;
-using UPSConsoleApplication.ConnectOBJ;
-using UPSConsoleApplication.DataOBJ;
+using ConnectOBJ;
+using DataOBJ;
+using DataHub_Library;
 using UPSConsoleApplication.CommunicationProtocal;
 using System.Threading;
 using System.Runtime.InteropServices;
