@@ -90,8 +90,8 @@ namespace UserInterface
         /// <summary>
         /// Applies fonts for LanguageInd: 11 gives Arial 9pt, 12 gives the Chinese face at 14pt,
         /// and any other value gives the Chinese face at 9pt. When changLan is true, it also
-        /// reloads texts from Form1.words. Each such call adds five more items to comboBox22
-        /// without clearing it.
+        /// reloads texts from Form1.words, comboBox22's five series names included; the chosen
+        /// series stays chosen.
         /// </summary>
         public void ChangeLanguage(bool changLan)
         {
@@ -150,11 +150,14 @@ namespace UserInterface
                 button32.Text = Form1.words[121];
                 label93.Text = Form1.words[122] + ":";
                 label55.Text = Form1.words[123] + ":";
+                int Series = comboBox22.SelectedIndex;
+                comboBox22.Items.Clear();
                 comboBox22.Items.Add(Form1.words[66]);
                 comboBox22.Items.Add(Form1.words[49]);
                 comboBox22.Items.Add(Form1.words[50]);
                 comboBox22.Items.Add(Form1.words[51]);
                 comboBox22.Items.Add(Form1.words[53]);
+                comboBox22.SelectedIndex = Series;
 
 
                 label1.Text = Form1.words[49];
