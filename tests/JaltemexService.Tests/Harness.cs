@@ -31,6 +31,17 @@ namespace JaltemexService.Tests
             return Folder;
         }
 
+        /// <summary>The programs as installed, in a folder of their own, with an empty Data.mdb.</summary>
+        public static void Install(string Folder, string[] Config)
+        {
+            Directory.CreateDirectory(Path.Combine(Folder, "Language"));
+            foreach (string File_ in Directory.GetFiles(Build, "*", SearchOption.AllDirectories))
+                if (!File_.EndsWith("Data.mdb") && !File_.EndsWith("Event.xml"))
+                    File.Copy(File_, Path.Combine(Folder, File_.Substring(Build.Length + 1)));
+            File.WriteAllLines(Path.Combine(Folder, "config.co"), Config);
+            NewDataMdb(Folder);
+        }
+
         /// <summary>An empty Data.mdb from the shipped schema.</summary>
         public static void NewDataMdb(string Folder)
         {
@@ -169,12 +180,7 @@ namespace JaltemexService.Tests
 
         public ServiceRun(string[] Config)
         {
-            Directory.CreateDirectory(Folder);
-            foreach (string File_ in Directory.GetFiles(Checkout.Build))
-                if (!File_.EndsWith("Data.mdb") && !File_.EndsWith("Event.xml"))
-                    File.Copy(File_, Path.Combine(Folder, Path.GetFileName(File_)));
-            File.WriteAllLines(Path.Combine(Folder, "config.co"), Config);
-            Checkout.NewDataMdb(Folder);
+            Checkout.Install(Folder, Config);
         }
 
         public void Start()
