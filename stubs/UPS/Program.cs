@@ -4,7 +4,7 @@
 //   mono UPSStandIn.exe PTY [drain]
 // drain: battery percent used a second at 100 % load while on battery (default 0.5).
 // Lines typed to it, optionally led by the unit number ("2 load 80"):
-//   utility off | utility on | load N
+//   utility off | utility on | load N | fault on | fault off
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,7 +17,7 @@ namespace UPSStandIn
     internal class Unit
     {
         private readonly double Drain;
-        public bool Utility = true, Beeper = true, OutputOn = true, TestUntilLow = false;
+        public bool Utility = true, Beeper = true, OutputOn = true, TestUntilLow = false, Fault = false;
         public double Load = 30, Charge = 100;
         public DateTime? TestEnd, OffAt, OnAt;
         private DateTime Last = DateTime.Now;
@@ -54,7 +54,7 @@ namespace UPSStandIn
 
         public string Q1()
         {
-            string Flags = Bit(!Utility) + Bit(BatteryLow) + "0" + "0" + "0" + Bit(TestEnd != null) + Bit(OffAt != null) + Bit(Beeper);
+            string Flags = Bit(!Utility) + Bit(BatteryLow) + "0" + Bit(Fault) + "0" + Bit(TestEnd != null) + Bit(OffAt != null) + Bit(Beeper);
             double Input = Utility ? 220.0 : 0.0;
             double Output = OutputOn ? 220.0 : 0.0;
             int ShownLoad = OutputOn ? (int)Math.Min(999, Load) : 0;
@@ -228,7 +228,7 @@ namespace UPSStandIn
             return Sum;
         }
 
-        /// <summary>"utility off", "utility on", "load N", optionally led by the unit number.</summary>
+        /// <summary>"utility on|off", "load N", "fault on|off", optionally led by the unit number.</summary>
         private static void Type()
         {
             string Line;
@@ -247,6 +247,8 @@ namespace UPSStandIn
                 {
                     if (Word[First] == "utility")
                         Ups.Utility = Word[First + 1] == "on";
+                    else if (Word[First] == "fault")
+                        Ups.Fault = Word[First + 1] == "on";
                     else if (Word[First] == "load")
                         Ups.Load = double.Parse(Word[First + 1], Unit.C);
                 }

@@ -71,13 +71,23 @@ namespace JaltemexService.Tests
             }
         }
 
+        public static void WaitForEvent(string Folder, int Number, int Seconds = 20)
+        {
+            WaitUntil(() => Events(Folder).Contains(Number), Seconds, "event " + Number);
+        }
+
         /// <summary>The event numbers in Event.xml, oldest first.</summary>
         public static List<int> Events(string Folder)
         {
             string File_ = Path.Combine(Folder, "Event.xml");
-            if (!File.Exists(File_))
+            try
+            {
+                return XDocument.Load(File_).Root.Elements("Event").Select(e => (int)e.Attribute("Number")).ToList();
+            }
+            catch (Exception)
+            {
                 return new List<int>();
-            return XDocument.Load(File_).Root.Elements("Event").Select(e => (int)e.Attribute("Number")).ToList();
+            }
         }
 
         /// <summary>The shipped config.co with the given lines replaced.</summary>
@@ -99,6 +109,7 @@ namespace JaltemexService.Tests
             Info.RedirectStandardError = true;
             Info.EnvironmentVariables["MONO_IOMAP"] = "all";
             Info.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(Build, "libptymodem.so");
+            Info.EnvironmentVariables["LD_LIBRARY_PATH"] = Folder;
             Process Process_ = Process.Start(Info);
             return Process_;
         }
@@ -147,6 +158,12 @@ namespace JaltemexService.Tests
             Ups.OutputDataReceived += (s, e) => { if (e.Data != null) Said.Enqueue(e.Data); };
             Ups.BeginOutputReadLine();
             Thread.Sleep(1000);
+        }
+
+        /// <summary>Waits until the stand-in has said the line, such as "unit 1 T".</summary>
+        public void Heard(string Line, int Seconds = 15)
+        {
+            Checkout.WaitUntil(() => Said.Contains(Line), Seconds, "the UPS to get " + Line);
         }
 
         public void Type(string Line)
@@ -252,6 +269,65 @@ namespace JaltemexService.Tests
                 Gui.Close();
             Checkout.Stop(Service);
             try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+
+    /// <summary>An SMTP server on 127.0.0.1 that keeps each mail it is given.</summary>
+    internal class SmtpSink : IDisposable
+    {
+        private readonly TcpListener Listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+        public readonly BlockingCollection<string> Mails = new BlockingCollection<string>();
+
+        public int Port
+        {
+            get { return ((System.Net.IPEndPoint)Listener.LocalEndpoint).Port; }
+        }
+
+        public SmtpSink()
+        {
+            Listener.Start();
+            Thread Server = new Thread(Serve);
+            Server.IsBackground = true;
+            Server.Start();
+        }
+
+        private void Serve()
+        {
+            try
+            {
+                while (true)
+                {
+                    using (TcpClient Client = Listener.AcceptTcpClient())
+                    using (StreamReader Reader = new StreamReader(Client.GetStream()))
+                    using (StreamWriter Writer = new StreamWriter(Client.GetStream()))
+                    {
+                        Writer.AutoFlush = true;
+                        Writer.Write("220 sink\r\n");
+                        string Line;
+                        while ((Line = Reader.ReadLine()) != null && !Line.StartsWith("QUIT"))
+                        {
+                            if (Line.StartsWith("DATA"))
+                            {
+                                Writer.Write("354 go on\r\n");
+                                StringBuilder Mail = new StringBuilder();
+                                while ((Line = Reader.ReadLine()) != ".")
+                                    Mail.AppendLine(Line);
+                                Mails.Add(Mail.ToString());
+                            }
+                            Writer.Write("250 ok\r\n");
+                        }
+                        Writer.Write("221 bye\r\n");
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public void Dispose()
+        {
+            Listener.Stop();
         }
     }
 

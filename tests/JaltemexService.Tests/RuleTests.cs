@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Text;
 using DataHub_Library;
@@ -132,6 +134,78 @@ namespace JaltemexService.Tests
             Assert.Equal(new object[] { 219.5, 221.0, 45.0, 49.9, 60.0, 31.5 }, Rows.Rows[0].ItemArray.Take(6).Select(v => Math.Round(Convert.ToDouble(v), 1)).Cast<object>().ToArray());
             Assert.True((DateTime.Now - Convert.ToDateTime(Rows.Rows[0][6])).TotalMinutes < 1);
             Assert.Equal(0, Checkout.Query(Folder, "select * from Machine0").Rows.Count);
+        }
+
+        [Fact]
+        public void UPSShutdownQueuesTheOutputOffCommandWithARestoreAfterAMinute()
+        {
+            object Main = Inside.NewMainThread(Checkout.Config());
+            Inside.Call(Main, "UPSShutdown", "5", "1", true);
+            Inside.Call(Main, "UPSShutdown", ".5", "3", false);
+            Assert.Equal(new[] { "S05R0001", "S.5R0001,3" }, (Queue<string>)Inside.Get(Main, "CommandQueue"));
+        }
+
+        [Fact]
+        public void CountCapCountsACapacityAtTheThresholdAsLow()
+        {
+            object Main = Inside.NewMainThread(Checkout.Config("59", "20,T,5"));
+            DataHub Hub = (DataHub)Inside.Get(Main, "Hub");
+            Hub.getQ1("(220.0 220.0 220.0 030 50.0 11.0 28.0 00000001\r");
+            Assert.True((bool)Inside.Call(Main, "countCap"));
+            Assert.Equal("5", Inside.Get(Main, "OSShutBatLowCapMin"));
+            Hub.getQ1("(220.0 220.0 220.0 030 50.0 11.1 28.0 00000001\r");
+            Assert.False((bool)Inside.Call(Main, "countCap"));
+        }
+
+        [Fact]
+        public void SenSMSPicksTheGatewayByItsAddressAndSendsNothingWithoutTheNeededFields()
+        {
+            string Folder = AppDomain.CurrentDomain.BaseDirectory;
+            string Log = Path.Combine(Folder, "SMSTo.log");
+            File.Copy(Path.Combine(Checkout.Build, "SMSTo.exe"), Path.Combine(Folder, "SMSTo.exe"), true);
+            File.Delete(Log);
+            object Main = Inside.NewMainThread(Checkout.Config());
+            Inside.Call(Main, "SenSMS", "http://www.every8d.com/", "acct", "pass", "a two", "0912345678", "");
+            Inside.Call(Main, "SenSMS", "http://www.VOIPcheap.com", "acct", "pass", "b", "0912345678", "");
+            Inside.Call(Main, "SenSMS", "http://www.clickatell.com/", "acct", "pass", "c", "0912345678", "api");
+            Inside.Call(Main, "SenSMS", "http://www.clickatell.com/", "acct", "pass", "d", "0912345678", "");
+            Inside.Call(Main, "SenSMS", "http://www.every8d.com/", "ac", "pass", "e", "0912345678", "");
+            Inside.Call(Main, "SenSMS", "http://www.every8d.com/", "acct", "pa", "f", "0912345678", "");
+            Inside.Call(Main, "SenSMS", "http://www.every8d.com/", "acct", "pass", "g", "09", "");
+            Checkout.WaitUntil(() => File.Exists(Log) && File.ReadAllLines(Log).Length >= 3, 20, "three messages");
+            System.Threading.Thread.Sleep(2000);
+            Assert.Equal(new[]
+            {
+                "gateway=0 account=acct password=pass text=a_two phone=0912345678",
+                "gateway=1 account=acct password=pass text=b phone=0912345678",
+                "gateway=2 account=acct password=pass text=c phone=0912345678 api=api",
+            }, File.ReadAllLines(Log).OrderBy(l => l.Substring(l.IndexOf("text="))));
+        }
+
+        [Fact]
+        public void SendMailSendsNothingWhenAnAccountServerOrAddressIsMissing()
+        {
+            File.Copy(Path.Combine(Checkout.Build, "MailTo.exe"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MailTo.exe"), true);
+            object Main = Inside.NewMainThread(Checkout.Config());
+            using (SmtpSink Sink = new SmtpSink())
+            {
+                string[] From = { "From:ups@example.com", "UPS", "secret" };
+                string[] Smtp = { "SMTP Server:127.0.0.1", Sink.Port.ToString() };
+                string[] To = { "To:Operator", "ops@example.com", "UPS event" };
+                for (int Missing = 0; Missing < 7; Missing++)
+                {
+                    string[][] Fields = { (string[])From.Clone(), (string[])Smtp.Clone(), (string[])To.Clone() };
+                    int[][] Where = { new[] { 0, 0 }, new[] { 0, 1 }, new[] { 0, 2 }, new[] { 1, 0 }, new[] { 1, 1 }, new[] { 2, 0 }, new[] { 2, 1 } };
+                    string Field = Fields[Where[Missing][0]][Where[Missing][1]];
+                    Fields[Where[Missing][0]][Where[Missing][1]] = Field.Contains(":") ? Field.Substring(0, Field.IndexOf(':') + 1) : "";
+                    Inside.Call(Main, "SendMail", Fields[0], Fields[1], Fields[2], "missing " + Missing);
+                }
+                Inside.Call(Main, "SendMail", From, Smtp, To, "all there");
+                string Mail;
+                Assert.True(Sink.Mails.TryTake(out Mail, TimeSpan.FromSeconds(20)), "no mail came");
+                Assert.Contains("all there", Mail);
+                Assert.False(Sink.Mails.TryTake(out Mail, TimeSpan.FromSeconds(3)), "a mail with a field missing: " + Mail);
+            }
         }
     }
 }
