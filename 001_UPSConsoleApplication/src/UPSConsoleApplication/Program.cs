@@ -1,3 +1,4 @@
+using System;
 using System.ServiceProcess;
 
 namespace UPSConsoleApplication
@@ -22,6 +23,8 @@ namespace UPSConsoleApplication
 
         protected override void OnStart(string[] args)
         {
+            // |DataDirectory| is the program's folder, as Windows gives it to a service.
+            AppDomain.CurrentDomain.SetData("DataDirectory", MainThread.SearchPath());
             Monitor = new MainThread();
             Monitor.manage();
         }
