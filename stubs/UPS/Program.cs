@@ -194,6 +194,7 @@ namespace UPSStandIn
             List<byte> Reply = new List<byte>();
             if (Request[1] == 0x03)
             {
+                Console.WriteLine("unit " + Request[0] + " JBUS read " + Address.ToString("X4") + " x" + Count);
                 Reply.AddRange(new byte[] { Request[0], 0x03, (byte)(Count * 2) });
                 for (int i = 0; i < Count; i++)
                 {

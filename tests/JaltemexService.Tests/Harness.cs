@@ -77,12 +77,13 @@ namespace JaltemexService.Tests
         }
 
         /// <summary>The event numbers in Event.xml, oldest first.</summary>
-        public static List<int> Events(string Folder)
+        public static List<int> Events(string Folder, string Machine = null)
         {
             string File_ = Path.Combine(Folder, "Event.xml");
             try
             {
-                return XDocument.Load(File_).Root.Elements("Event").Select(e => (int)e.Attribute("Number")).ToList();
+                return XDocument.Load(File_).Root.Elements("Event").Where(e => Machine == null || (string)e.Attribute("Machine") == Machine)
+                    .Select(e => (int)e.Attribute("Number")).ToList();
             }
             catch (Exception)
             {

@@ -1937,6 +1937,11 @@ namespace UPSConsoleApplication
                                 }
                             }
                         }
+                        // A JBUS reply is not decoded; it hands on to the next frame of the sequence.
+                        else if (ConfigData[MachineIndex - 1, 1] == "JBUS" && ReceiveData != null)
+                        {
+                            stage = StageName.SendByte;
+                        }
                         else if (ReceiveData == null)
                         {
                             if (ConnectStatus[MachineIndex - 1] == true)

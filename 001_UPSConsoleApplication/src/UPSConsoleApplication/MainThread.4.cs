@@ -98,6 +98,7 @@ namespace UPSConsoleApplication
 
             //----------------NetWork send connect password-----------------
             NetString = "M" + MachineIndex.ToString() + ",Machine connect";
+            MachineName = "Machine" + MachineIndex.ToString();
 
             if (Net.SocketServerOneTcpUser.ConnectCorrect == true)
             {
