@@ -1,0 +1,65 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Microsoft.Win32;
+using Xunit;
+
+namespace JaltemexService.Tests
+{
+    /// <summary>InstallClass.Installer1, run as InstallUtil runs it (the InstallUtil stand-in).</summary>
+    public class InstallerTests
+    {
+        private const string RunKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
+
+        /// <summary>The Run value, read by a process of its own: Mono keeps a process's registry in memory.</summary>
+        private static string Value()
+        {
+            Process Reader = Checkout.Start("csharp", "-e 'print(Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@\"" + RunKey + "\").GetValue(\"Jaltemex Power Guardian\"));'", "/tmp");
+            string Output = Reader.StandardOutput.ReadToEnd().Trim();
+            Reader.WaitForExit();
+            return Output == "" ? null : Output;
+        }
+
+        private static void InstallUtil(string Folder, string Arguments)
+        {
+            Process Tool = Checkout.Start("mono", "InstallUtil.exe " + Arguments, Folder);
+            string Output = Tool.StandardOutput.ReadToEnd() + Tool.StandardError.ReadToEnd();
+            Tool.WaitForExit();
+            Assert.True(Tool.ExitCode == 0, Output);
+        }
+
+        [Fact]
+        public void InstallRegistersTheUserInterfaceAndUninstallClosesItAndRemovesWhatTheProgramsLeft()
+        {
+            string Folder = Path.Combine(Path.GetTempPath(), "jaltemex-install-" + Guid.NewGuid().ToString("N"));
+            Checkout.Install(Folder, Checkout.Config());
+            Registry.LocalMachine.CreateSubKey(RunKey).Close();
+            string Path_ = Environment.GetEnvironmentVariable("PATH");
+            Process UserInterface = null;
+            try
+            {
+                InstallUtil(Folder, "InstallClass.dll");
+                Assert.Equal(Folder + "\\UserInterface.exe", Value());
+
+                File.Copy("/usr/bin/mono-sgen", Path.Combine(Folder, "UserInterface"));
+                UserInterface = Checkout.Start(Path.Combine(Folder, "UserInterface"), "UserInterface.exe", Folder);
+                Checkout.WaitUntil(() => Process.GetProcessesByName("UserInterface").Length > 0, 10, "UserInterface");
+
+                Environment.SetEnvironmentVariable("PATH", Path.Combine(Checkout.Root, "stubs/cmd") + ":" + Path_);
+                InstallUtil(Folder, "-u InstallClass.dll");
+                Assert.True(UserInterface.WaitForExit(5000), "UserInterface still runs");
+                Assert.False(File.Exists(Path.Combine(Folder, "Data.mdb")));
+                Assert.Null(Value());
+                Assert.Equal(new[] { "/:", "cd \"" + Folder + "\"", "InstallUtil -u JaltemexService.exe", "exit",
+                    "netsh advfirewall firewall delete rule name = JaltemexService", "exit" }, File.ReadAllLines(Path.Combine(Folder, "cmd.log")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", Path_);
+                Checkout.Stop(UserInterface);
+                Registry.LocalMachine.OpenSubKey(RunKey, true).DeleteValue("Jaltemex Power Guardian", false);
+                Directory.Delete(Folder, true);
+            }
+        }
+    }
+}
