@@ -80,7 +80,7 @@ namespace System.Data.OleDb
         }
     }
 
-    public class OleDbDataReader : IDisposable
+    public class OleDbDataReader
     {
         private readonly SqliteDataReader Reader;
 
@@ -88,8 +88,6 @@ namespace System.Data.OleDb
 
         public bool Read() { return Reader.Read(); }
         public object this[int i] { get { return Reader[i]; } }
-        public void Close() { Reader.Close(); }
-        public void Dispose() { Reader.Dispose(); }
     }
 
     public class OleDbDataAdapter : IDisposable

@@ -16,15 +16,10 @@ namespace JaltemexService.Tests
             return Checkout.Config(new[] { "2", "UPS1,Q1," + Link + ",1,2400" }.Concat(Lines).ToArray());
         }
 
-        private static string NewLink()
-        {
-            return "/tmp/jaltemex-ups-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
         [Fact]
         public void EachChangeOfTheUpsLandsOnceInTheEventLog()
         {
-            using (UpsLine Line = new UpsLine(NewLink()))
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
             using (ServiceRun Run = new ServiceRun(Config(Line.Link)))
             {
                 Line.StartUps(10);
@@ -51,7 +46,7 @@ namespace JaltemexService.Tests
         public void AnEventsMailGoesThroughMailToToTheSmtpServer()
         {
             using (SmtpSink Sink = new SmtpSink())
-            using (UpsLine Line = new UpsLine(NewLink()))
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
             using (ServiceRun Run = new ServiceRun(Config(Line.Link, "8", "From:ups@example.com,UPS Monitor,secret", "9", "SMTP Server:127.0.0.1," + Sink.Port,
                 "10", "To:Operator,ops@example.com,UPS event", "16", "True,Utility failed")))
             {
@@ -71,7 +66,7 @@ namespace JaltemexService.Tests
         [Fact]
         public void AnEventsSmsGoesThroughSmsTo()
         {
-            using (UpsLine Line = new UpsLine(NewLink()))
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
             using (ServiceRun Run = new ServiceRun(Config(Line.Link, "24", "http://www.every8d.com/,", "25", "acct,pass", "26", "0912345678", "29", "True,Machine connect")))
             {
                 Line.StartUps();
@@ -85,7 +80,7 @@ namespace JaltemexService.Tests
         [Fact]
         public void UtilityFailureBatteryLowAndCapacityLowCountDownToShuttingTheComputerDown()
         {
-            using (UpsLine Line = new UpsLine(NewLink()))
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
             using (ServiceRun Run = new ServiceRun(Config(Line.Link, "6", "0,T,1,T,5", "59", "80,T,1", "48", "0")))
             {
                 Line.StartUps(5);
@@ -104,7 +99,7 @@ namespace JaltemexService.Tests
         [Fact]
         public void TheUpsIsShutDownWhenTheGuiClosesItsFormAndRestoredWhenUtilityComesBack()
         {
-            using (UpsLine Line = new UpsLine(NewLink()))
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
             using (ServiceRun Run = new ServiceRun(Config(Line.Link, "6", "0,T,5,F,0", "56", "T,.1", "61", "T")))
             {
                 Line.StartUps();
@@ -129,7 +124,7 @@ namespace JaltemexService.Tests
         [Fact]
         public void TheGuiClientsCommandsReachTheUpsAndItsSettingChangesAreRead()
         {
-            using (UpsLine Line = new UpsLine(NewLink()))
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
             using (ServiceRun Run = new ServiceRun(Config(Line.Link)))
             {
                 Line.StartUps();

@@ -31,6 +31,12 @@ namespace JaltemexService.Tests
             return Folder;
         }
 
+        /// <summary>A new name for the service's end of a UPS line.</summary>
+        public static string NewLink()
+        {
+            return "/tmp/jaltemex-ups-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
         /// <summary>The programs as installed, in a folder of their own, with an empty Data.mdb.</summary>
         public static void Install(string Folder, string[] Config)
         {

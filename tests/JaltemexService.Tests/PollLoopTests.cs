@@ -8,15 +8,10 @@ namespace JaltemexService.Tests
     /// <summary>The service's poll loop, run as the README starts it, against the UPS stand-in.</summary>
     public class PollLoopTests
     {
-        private static string NewLink()
-        {
-            return "/tmp/jaltemex-ups-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
         [Fact]
         public void WithNoUpsOnTheLineTheGuiClientHearsTheUnitIsNotConnected()
         {
-            using (ServiceRun Run = new ServiceRun(Checkout.Config("2", "UPS1,Q1," + NewLink() + ",1,2400")))
+            using (ServiceRun Run = new ServiceRun(Checkout.Config("2", "UPS1,Q1," + Checkout.NewLink() + ",1,2400")))
             {
                 Run.Start();
                 Run.Next(m => m == "M1,Machine not connect", 20);
@@ -28,7 +23,7 @@ namespace JaltemexService.Tests
         [Fact]
         public void TheReadingsReachTheGuiClientAndDataMdbAndALostUpsIsFoundAgain()
         {
-            using (UpsLine Line = new UpsLine(NewLink()))
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
             using (ServiceRun Run = new ServiceRun(Checkout.Config("2", "UPS1,Q1," + Line.Link + ",1,2400")))
             {
                 Line.StartUps();
@@ -58,7 +53,7 @@ namespace JaltemexService.Tests
         [Fact]
         public void ALinkThatStopsAnsweringIsDroppedOnItsThirdError()
         {
-            using (UpsLine Line = new UpsLine(NewLink()))
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
             {
                 Line.StartUps();
                 ConnectOBJ.RS232 Link = new ConnectOBJ.RS232(Line.Link, 2400);

@@ -12,7 +12,7 @@ namespace JaltemexService.Tests
         [Fact]
         public void AScheduledTestRunsAtItsTimeAndIsCancelledAtItsTargetCapacity()
         {
-            string Link = "/tmp/jaltemex-ups-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string Link = Checkout.NewLink();
             using (UpsLine Line = new UpsLine(Link))
             using (ServiceRun Run = new ServiceRun(Checkout.Config("2", "UPS1,Q1," + Link + ",1,2400")))
             {

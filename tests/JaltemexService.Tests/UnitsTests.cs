@@ -9,15 +9,10 @@ namespace JaltemexService.Tests
     /// <summary>Several units on one link, the JBUS protocol and the USB link.</summary>
     public class UnitsTests
     {
-        private static string NewLink()
-        {
-            return "/tmp/jaltemex-ups-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
         [Fact]
         public void EachUnitOnTheLinkIsPolledStoredAndWatchedApart()
         {
-            using (UpsLine Line = new UpsLine(NewLink()))
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
             using (ServiceRun Run = new ServiceRun(Checkout.Config("1", "2", "2", "UPS1,Q1," + Line.Link + ",1,2400", "3", "UPS2,Q1," + Line.Link + ",2,2400")))
             {
                 Line.StartUps();
@@ -40,7 +35,7 @@ namespace JaltemexService.Tests
         [Fact]
         public void AJbusUnitIsReadRegisterBlockByBlockThenWritten()
         {
-            using (UpsLine Line = new UpsLine(NewLink()))
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
             using (ServiceRun Run = new ServiceRun(Checkout.Config("2", "UPS1,JBUS," + Line.Link + ",1,2400")))
             {
                 Line.StartUps();
