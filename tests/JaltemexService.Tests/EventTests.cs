@@ -100,7 +100,7 @@ namespace JaltemexService.Tests
         public void TheUpsIsShutDownWhenTheGuiClosesItsFormAndRestoredWhenUtilityComesBack()
         {
             using (UpsLine Line = new UpsLine(Checkout.NewLink()))
-            using (ServiceRun Run = new ServiceRun(Config(Line.Link, "6", "0,T,5,F,0", "56", "T,.1", "61", "T")))
+            using (ServiceRun Run = new ServiceRun(Config(Line.Link, "6", "0,T,5,F,0", "52", "T", "56", "T,.1", "61", "T")))
             {
                 Line.StartUps();
                 Run.Start();
