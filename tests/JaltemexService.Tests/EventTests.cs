@@ -72,7 +72,7 @@ namespace JaltemexService.Tests
                 Line.StartUps();
                 Run.Start();
                 string Log = Path.Combine(Run.Folder, "SMSTo.log");
-                Checkout.WaitUntil(() => File.Exists(Log), 20, "the SMS");
+                Checkout.WaitUntil(() => File.Exists(Log) && File.ReadAllText(Log).EndsWith("\n"), 20, "the SMS");
                 Assert.Equal(new[] { "gateway=0 account=acct password=pass text=UPS1,Machine_connect phone=0912345678" }, File.ReadAllLines(Log));
             }
         }
@@ -141,7 +141,7 @@ namespace JaltemexService.Tests
                 Run.Send("SMS Setting Change");
                 Line.Type("load 120");
                 string Log = Path.Combine(Run.Folder, "SMSTo.log");
-                Checkout.WaitUntil(() => File.Exists(Log), 20, "the overload SMS");
+                Checkout.WaitUntil(() => File.Exists(Log) && File.ReadAllText(Log).EndsWith("\n"), 20, "the overload SMS");
                 Assert.Equal(new[] { "gateway=1 account=acct password=pass text=Overload phone=0912345678" }, File.ReadAllLines(Log));
 
                 File.WriteAllLines(Settings, Config(Line.Link + "-moved"));

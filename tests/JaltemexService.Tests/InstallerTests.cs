@@ -50,8 +50,10 @@ namespace JaltemexService.Tests
                 Assert.True(UserInterface.WaitForExit(5000), "UserInterface still runs");
                 Assert.False(File.Exists(Path.Combine(Folder, "Data.mdb")));
                 Assert.Null(Value());
+                string Commands = Path.Combine(Folder, "cmd.log");
+                Checkout.WaitUntil(() => File.ReadAllLines(Commands).Length >= 6, 10, "the netsh line");
                 Assert.Equal(new[] { "/:", "cd \"" + Folder + "\"", "InstallUtil -u JaltemexService.exe", "exit",
-                    "netsh advfirewall firewall delete rule name = JaltemexService", "exit" }, File.ReadAllLines(Path.Combine(Folder, "cmd.log")));
+                    "netsh advfirewall firewall delete rule name = JaltemexService", "exit" }, File.ReadAllLines(Commands));
             }
             finally
             {
