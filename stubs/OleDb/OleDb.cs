@@ -1,7 +1,6 @@
 // Stand-in for System.Data.OleDb and Jet off Windows, where Mono's OleDb throws on every call.
 // Compiled into the programs that read Data.mdb; it hands every call on to Mono.Data.Sqlite, so
 // Data.mdb is an SQLite file here. Only the members the programs call are present.
-using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Text;
