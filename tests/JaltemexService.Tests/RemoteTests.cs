@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using UPSConsoleApplication.Net;
 using Xunit;
 
@@ -23,7 +24,7 @@ namespace JaltemexService.Tests
         }
 
         [Fact]
-        public void AFollowerPassesOnStoresAndActsOnTheStationsLinesAndFindsItAgainAfterARestart()
+        public void AFollowerPassesOnStoresAndActsOnTheStationsLinesStoresNothingWhileItIsLostAndFindsItAgain()
         {
             RemoteServer Station = new RemoteServer();
             Station.StartService();
@@ -37,6 +38,10 @@ namespace JaltemexService.Tests
                     SendUntil(Station, Failed, () => Checkout.Events(Run.Folder).Contains(1), "the utility failed event");
 
                     Station.StopService();
+                    Thread.Sleep(2000);
+                    int Stored = Checkout.Query(Run.Folder, "select * from Machine0").Rows.Count;
+                    Thread.Sleep(3000);
+                    Assert.Equal(Stored, Checkout.Query(Run.Folder, "select * from Machine0").Rows.Count);
                     Station = new RemoteServer();
                     Station.StartService();
                     SendUntil(Station, "M1,FData,#220.0 005 24.00 50.0\r", () => RemoteServerOneTcpUser.NetClientCon, "the follower back");

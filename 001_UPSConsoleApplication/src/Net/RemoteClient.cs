@@ -9,7 +9,7 @@ namespace UPSConsoleApplication.Net
 
     /// <summary>
     /// Follows the station whose address is line 0 of config.co, at its StationPort.
-    /// remoteClientData holds the last message received ("" before any).
+    /// remoteClientData holds the last message received ("" before any, and once the link closes).
     /// </summary>
     public class RemoteClient : TcpLink
     {
@@ -50,6 +50,11 @@ namespace UPSConsoleApplication.Net
             RemoteClientReceiveDataDelagte Handler = RemoteClientReceiveDataEvent;
             if (Handler != null)
                 Handler(this, Data);
+        }
+
+        protected override void Closed()
+        {
+            remoteClientData = "";
         }
     }
 }
