@@ -110,6 +110,7 @@ namespace System.Data.OleDb
     /// <summary>
     /// Access's Format(date, pattern) for the patterns the programs use. Letters are read
     /// case-blind: yyyy year, mm month (minutes right after hh), dd day, hh hour 00-23, ss second.
+    /// As Jet does, "/" and ":" write the current culture's date and time separators.
     /// </summary>
     [SqliteFunction(Name = "Format", Arguments = 2, FuncType = FunctionType.Scalar)]
     public class AccessFormat : SqliteFunction
@@ -119,7 +120,7 @@ namespace System.Data.OleDb
             if (args[0] == null || args[0] is DBNull)
                 return null;
             DateTime Date = args[0] is DateTime ? (DateTime)args[0] : DateTime.Parse(Convert.ToString(args[0], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
-            return Date.ToString(NetPattern(Convert.ToString(args[1])), CultureInfo.InvariantCulture);
+            return Date.ToString(NetPattern(Convert.ToString(args[1])), CultureInfo.CurrentCulture);
         }
 
         public static string NetPattern(string Access)
@@ -134,7 +135,7 @@ namespace System.Data.OleDb
                 if (Token == "mm") { Net.Append(AfterHour ? "mm" : "MM"); AfterHour = false; }
                 else if (Token == "hh") { Net.Append("HH"); AfterHour = true; }
                 else if (Token == "dd" || Token == "ss") Net.Append(Token);
-                else { Net.Append('\\').Append(Pattern[i]); i++; continue; }
+                else { Net.Append(Pattern[i] == '/' || Pattern[i] == ':' ? "" : "\\").Append(Pattern[i]); i++; continue; }
                 i += 2;
             }
             return Net.ToString();
