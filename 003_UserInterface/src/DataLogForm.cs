@@ -21,9 +21,10 @@ namespace UserInterface
 
         public DataLogForm()
         {
-            // ExportData runs on a worker thread and writes to progressBar1, the buttons and the
-            // labels directly, so the cross-thread check is turned off before any control is
-            // created.
+            // ExportData runs on a worker thread: it reads the grid, the labels and the date
+            // directly, so the cross-thread check is turned off before any control is created,
+            // and hands what it sets (progressBar1, its message, the buttons) to the window's
+            // thread through Invoke.
             CheckForIllegalCrossThreadCalls = false;
             InitializeComponent();
         }
@@ -544,7 +545,7 @@ namespace UserInterface
                             }
                             if (ilinenumber == 0)
                             {
-                                progressBar1.Value = 100;
+                                Invoke((MethodInvoker)delegate { progressBar1.Value = 100; });
                             }
                             else
                             {
@@ -553,11 +554,11 @@ namespace UserInterface
                                     int iResult = i / ilinenumber;
                                     if (iResult < 100)
                                     {
-                                        progressBar1.Value = i / ilinenumber;
+                                        Invoke((MethodInvoker)delegate { progressBar1.Value = i / ilinenumber; });
                                     }
                                     else
                                     {
-                                        progressBar1.Value = 100;
+                                        Invoke((MethodInvoker)delegate { progressBar1.Value = 100; });
                                     }
                                 }
                             }
@@ -575,12 +576,15 @@ namespace UserInterface
                         // The message, Quit and button re-enable run on every path. Errors are
                         // swallowed by the empty catch, so this message also appears when the save
                         // failed.
-                        MessageBox.Show(Form1.words[116] + "! \n" + Form1.words[117] + ":" + fileName);
+                        Invoke((MethodInvoker)delegate { MessageBox.Show(Form1.words[116] + "! \n" + Form1.words[117] + ":" + fileName); });
                         xlApp.Quit();//離開Excel
-                        button20.Enabled = true;
-                        button16.Enabled = true;
-                        button18.Enabled = true;
-                        button19.Enabled = true;
+                        Invoke((MethodInvoker)delegate
+                        {
+                            button20.Enabled = true;
+                            button16.Enabled = true;
+                            button18.Enabled = true;
+                            button19.Enabled = true;
+                        });
                     }
                     GC.Collect();//不明原因記憶體洩漏,做最後清理動作
                 }
@@ -632,7 +636,7 @@ namespace UserInterface
                         }
                         if (ilinenumber == 0)
                         {
-                            progressBar1.Value = 100;
+                            Invoke((MethodInvoker)delegate { progressBar1.Value = 100; });
                         }
                         else
                         {
@@ -641,11 +645,11 @@ namespace UserInterface
                                 int iResult = i / ilinenumber;
                                 if (iResult < 100)
                                 {
-                                    progressBar1.Value = i / ilinenumber;
+                                    Invoke((MethodInvoker)delegate { progressBar1.Value = i / ilinenumber; });
                                 }
                                 else
                                 {
-                                    progressBar1.Value = 100;
+                                    Invoke((MethodInvoker)delegate { progressBar1.Value = 100; });
                                 }
                             }
                         }
@@ -659,13 +663,16 @@ namespace UserInterface
                 {
                     // As in the Excel branch, this message and the button re-enable run whether or
                     // not writing succeeded.
-                    MessageBox.Show(Form1.words[116] + "! \n" + Form1.words[117] + ":" + fileName);
+                    Invoke((MethodInvoker)delegate { MessageBox.Show(Form1.words[116] + "! \n" + Form1.words[117] + ":" + fileName); });
                     myWriter.Dispose();
                     myWriter.Close();
-                    button20.Enabled = true;
-                    button16.Enabled = true;
-                    button18.Enabled = true;
-                    button19.Enabled = true;
+                    Invoke((MethodInvoker)delegate
+                    {
+                        button20.Enabled = true;
+                        button16.Enabled = true;
+                        button18.Enabled = true;
+                        button19.Enabled = true;
+                    });
                 }
                 GC.Collect();//不明原因記憶體洩漏,做最後清理動作
             }
