@@ -25,8 +25,8 @@ namespace DataHub_Library
             float Rated = 0;
             string[] Split = F.TrimStart('#').Split(' ');
             if (Split.Length > 2)
-                float.TryParse(Split[2], NumberStyles.Float, CultureInfo.InvariantCulture, out Rated);
-            return Capacity(float.Parse(Q1.Substring(28, 4), CultureInfo.InvariantCulture), Rated);
+                float.TryParse(Split[2], NumberStyles.Float, CultureInfo.CurrentCulture, out Rated);
+            return Capacity(float.Parse(Q1.Substring(28, 4), CultureInfo.CurrentCulture), Rated);
         }
 
         /// <summary>

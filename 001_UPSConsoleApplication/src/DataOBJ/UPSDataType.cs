@@ -68,7 +68,7 @@ namespace DataOBJ
 
         private static float Number(string Text)
         {
-            return float.Parse(Text, NumberStyles.Float, CultureInfo.InvariantCulture);
+            return float.Parse(Text, NumberStyles.Float, CultureInfo.CurrentCulture);
         }
 
         /// <summary>Stores the reading received since the last store; nothing when none came.</summary>
