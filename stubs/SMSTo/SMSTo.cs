@@ -5,6 +5,8 @@
 // gateway: 0 and 1 are the two named gateways, 2 any other, which also takes the API id.
 using System;
 using System.IO;
+using System.Text;
+using System.Threading;
 
 namespace SMSTo
 {
@@ -15,7 +17,16 @@ namespace SMSTo
             string Line = "gateway=" + args[0] + " account=" + args[1] + " password=" + args[2] + " text=" + args[3] + " phone=" + args[4];
             if (args.Length > 5)
                 Line += " api=" + args[5];
-            File.AppendAllText("SMSTo.log", Line + Environment.NewLine);
+            // The service starts one for each message without waiting, so several may write at once:
+            // each holds a lock on the log while it appends its line.
+            using (FileStream Log = new FileStream("SMSTo.log", FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
+            {
+                while (true)
+                    try { Log.Lock(0, 1); break; } catch (IOException) { Thread.Sleep(10); }
+                Log.Seek(0, SeekOrigin.End);
+                byte[] Bytes = Encoding.UTF8.GetBytes(Line + Environment.NewLine);
+                Log.Write(Bytes, 0, Bytes.Length);
+            }
         }
     }
 }

@@ -42,8 +42,11 @@ namespace JaltemexService.Tests
                 Assert.Equal(Folder + "\\UserInterface.exe", Value());
 
                 File.Copy("/usr/bin/mono-sgen", Path.Combine(Folder, "UserInterface"));
-                UserInterface = Checkout.Start(Path.Combine(Folder, "UserInterface"), "UserInterface.exe", Folder);
-                Checkout.WaitUntil(() => Process.GetProcessesByName("UserInterface").Length > 0, 10, "UserInterface");
+                // Mono's CloseMainWindow is a SIGTERM, which ends the process at once, so the Kill that
+                // follows it may find the process gone; a window asked to close does not end before
+                // that Kill on Windows, so the UserInterface here ignores SIGTERM.
+                UserInterface = Checkout.Start("sh", "-c 'trap \"\" TERM; exec ./UserInterface UserInterface.exe'", Folder);
+                Checkout.WaitUntil(() => File.ReadAllText("/proc/" + UserInterface.Id + "/comm") == "UserInterface\n", 10, "UserInterface");
 
                 Environment.SetEnvironmentVariable("PATH", Path.Combine(Checkout.Root, "stubs/cmd") + ":" + Path_);
                 InstallUtil(Folder, "-u InstallClass.dll");
