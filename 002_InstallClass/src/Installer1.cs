@@ -46,10 +46,9 @@ namespace InstallClass
                     case 2:            
                         UnistService();
                         path = SearchPath();
-                        // Retries the delete once a second with no limit, so uninstall does not
-                        // finish until Data.mdb can be removed. If the file is held open by a
-                        // process that never exits, this loop never ends.
-                        while (true)
+                        // Retries the delete once a second, ten times at most, so a file held
+                        // open or a folder that is not there does not hold uninstall up for good.
+                        for (int Try = 0; Try < 10; Try++)
                         {
                             try { 
                                 File.Delete(path + "\\Data.mdb"); 
@@ -70,6 +69,8 @@ namespace InstallClass
                         processFw.Start();
                         processFw.StandardInput.WriteLine("netsh advfirewall firewall delete rule name = JaltemexService");
                         processFw.StandardInput.WriteLine("exit");
+                        processFw.StandardOutput.ReadToEnd();
+                        processFw.Close();
                         RemoveReg();
                         k = 3;
                         break;
@@ -94,6 +95,7 @@ namespace InstallClass
             // value name.
             RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             key.SetValue("Jaltemex Power Guardian", installPath+@"\UserInterface.exe");
+            key.Close();
         }
         private string SearchPath()
         {
@@ -105,13 +107,11 @@ namespace InstallClass
                     if (Distinguish64or32System() == "64")
                     {
                         // Only this branch, for 64-bit systems with OS version 6.0 or 5.2, reads
-                        // the Wow6432Node copy of the Run key. Here the substring starts at index
-                        // 1, dropping the first character of the stored path; the other branches
-                        // keep it.
+                        // the Wow6432Node copy of the Run key.
                         RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Run");
                         String value86 = (string)rk.GetValue("Jaltemex Power Guardian");
                         Int32 length = value86.LastIndexOf("\\");
-                        path = value86.Substring(1, length);
+                        path = value86.Substring(0, length);
                     }
                     else {
                         RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");

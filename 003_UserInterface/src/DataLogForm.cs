@@ -22,9 +22,10 @@ namespace UserInterface
         public DataLogForm()
         {
             // ExportData runs on a worker thread: it reads the grid, the labels and the date
-            // directly, so the cross-thread check is turned off before any control is created,
-            // and hands what it sets (progressBar1, its message, the buttons) to the window's
-            // thread through Invoke.
+            // directly, so the cross-thread check is turned off before any control is created;
+            // the grid, the unit and the date are disabled while it runs, so nothing it reads
+            // changes under it. It hands what it sets (progressBar1, its message, the buttons and
+            // those controls) to the window's thread through Invoke.
             CheckForIllegalCrossThreadCalls = false;
             InitializeComponent();
         }
@@ -42,7 +43,9 @@ namespace UserInterface
 
         public void ChangeLanguage(Boolean changLan)
         {
-            float dpix = this.CreateGraphics().DpiX;
+            Graphics screen = this.CreateGraphics();
+            float dpix = screen.DpiX;
+            screen.Dispose();
             // DPI scaling factor for positions given at 96 dpi. At 120 dpi it is 1.25, so a height
             // of 40 becomes 50 pixels.
             float ifactor = Convert.ToSingle(dpix / 96);
@@ -131,7 +134,9 @@ namespace UserInterface
 
         private void defaultSet()
         {
-            float dpix = this.CreateGraphics().DpiX;
+            Graphics screen = this.CreateGraphics();
+            float dpix = screen.DpiX;
+            screen.Dispose();
             float ifactor = Convert.ToSingle(dpix / 96);
 
             if (newGeneralForm.LanguageInd == 11)
@@ -384,6 +389,7 @@ namespace UserInterface
             {
                 //找到excel的註冊碼  
                 wb = true;
+                key.Close();
             }
 
             if (wb == true)
@@ -404,6 +410,9 @@ namespace UserInterface
                         // both are set before the thread starts.
                         datagrid = dataGridView1;
                         fileName = saveFileDialog1.FileName;
+                        dataGridView1.Enabled = false;
+                        comboBox12.Enabled = false;
+                        dateTimePicker1.Enabled = false;
                         Thread FormThread;
                         FormThread = new Thread(new ThreadStart(ExportData));
                         FormThread.Start();
@@ -439,6 +448,9 @@ namespace UserInterface
                     {
                         datagrid = dataGridView1;
                         fileName = saveFileDialog1.FileName;
+                        dataGridView1.Enabled = false;
+                        comboBox12.Enabled = false;
+                        dateTimePicker1.Enabled = false;
                         Thread FormThread;
                         FormThread = new Thread(new ThreadStart(ExportData));
                         FormThread.Start();
@@ -466,7 +478,7 @@ namespace UserInterface
         private void ExportData()
         {            
             // The format is taken from the text after the last dot. An extension other than xls or
-            // txt writes nothing, and the buttons stay disabled.
+            // txt writes nothing, and the buttons, the grid, the unit and the date stay disabled.
             string FileExtension = fileName.Substring(fileName.LastIndexOf(".") + 1);//取得使用的副檔名
             if (FileExtension.Equals("xls", StringComparison.CurrentCultureIgnoreCase))
             {
@@ -479,6 +491,7 @@ namespace UserInterface
                 }
                 else
                 {
+                    string failure = null;
                     try
                     {
                         xlApp.DisplayAlerts = false;//關閉Excel內部訊息
@@ -568,15 +581,15 @@ namespace UserInterface
                         // off.
                         xlApp.Workbooks[1].SaveCopyAs(fileName);//另存新檔
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        failure = ex.Message;
                     }
                     finally
                     {
-                        // The message, Quit and button re-enable run on every path. Errors are
-                        // swallowed by the empty catch, so this message also appears when the save
-                        // failed.
-                        Invoke((MethodInvoker)delegate { MessageBox.Show(Form1.words[116] + "! \n" + Form1.words[117] + ":" + fileName); });
+                        // The message, Quit and re-enable run on every path. The finished message
+                        // is shown only when the file was saved; otherwise the error is shown.
+                        Invoke((MethodInvoker)delegate { if (failure == null) MessageBox.Show(Form1.words[116] + "! \n" + Form1.words[117] + ":" + fileName); else MessageBox.Show(failure, Form1.words[119]); });
                         xlApp.Quit();//離開Excel
                         Invoke((MethodInvoker)delegate
                         {
@@ -584,6 +597,9 @@ namespace UserInterface
                             button16.Enabled = true;
                             button18.Enabled = true;
                             button19.Enabled = true;
+                            dataGridView1.Enabled = true;
+                            comboBox12.Enabled = true;
+                            dateTimePicker1.Enabled = true;
                         });
                     }
                     GC.Collect();//不明原因記憶體洩漏,做最後清理動作
@@ -591,9 +607,11 @@ namespace UserInterface
             }
             else if (FileExtension.Equals("txt", StringComparison.CurrentCultureIgnoreCase))
             {
-                StreamWriter myWriter = new StreamWriter(fileName);
+                StreamWriter myWriter = null;
+                string failure = null;
                 try
                 {
+                    myWriter = new StreamWriter(fileName);
                     myWriter.WriteLine(label65.Text + comboBox12.Text);
                     myWriter.WriteLine(label54.Text + dateTimePicker1.Value.ToString("yyyy/MM/dd"));
                     myWriter.WriteLine();
@@ -655,23 +673,40 @@ namespace UserInterface
                         }
 
                     }
+                    // Flushed here, so an error in writing the last rows is caught below.
+                    myWriter.Flush();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    failure = ex.Message;
                 }
                 finally
                 {
-                    // As in the Excel branch, this message and the button re-enable run whether or
-                    // not writing succeeded.
-                    Invoke((MethodInvoker)delegate { MessageBox.Show(Form1.words[116] + "! \n" + Form1.words[117] + ":" + fileName); });
-                    myWriter.Dispose();
-                    myWriter.Close();
+                    // As in the Excel branch, the finished message is shown only when the file was
+                    // written; otherwise the error is shown. The re-enable runs either way.
+                    Invoke((MethodInvoker)delegate { if (failure == null) MessageBox.Show(Form1.words[116] + "! \n" + Form1.words[117] + ":" + fileName); else MessageBox.Show(failure, Form1.words[119]); });
+                    // After a failed write the close tries the same write again; that error was
+                    // shown already.
+                    if (myWriter != null)
+                    {
+                        try
+                        {
+                            myWriter.Dispose();
+                            myWriter.Close();
+                        }
+                        catch (IOException)
+                        {
+                        }
+                    }
                     Invoke((MethodInvoker)delegate
                     {
                         button20.Enabled = true;
                         button16.Enabled = true;
                         button18.Enabled = true;
                         button19.Enabled = true;
+                        dataGridView1.Enabled = true;
+                        comboBox12.Enabled = true;
+                        dateTimePicker1.Enabled = true;
                     });
                 }
                 GC.Collect();//不明原因記憶體洩漏,做最後清理動作

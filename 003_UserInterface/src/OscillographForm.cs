@@ -308,7 +308,8 @@ namespace UserInterface
 
         /// <summary>
         /// Validates the HH:mm text before loading. The pickers and the button are disabled here,
-        /// and LoadDBToArray enables them again when its query succeeds.
+        /// and LoadDBToArray enables them again when its query succeeds; a bad time enables them
+        /// again at once.
         /// </summary>
         private void button32_Click(object sender, EventArgs e)
         {
@@ -326,6 +327,9 @@ namespace UserInterface
                 this.textBox1.Text = OpenFormTime;
                 MessageBox.Show("Time " + Form1.words[124] + " 00:00~23:59");
                 textBox1.Focus();
+                this.comboBox21.Enabled = true;
+                this.comboBox22.Enabled = true;
+                this.comboBox10.Enabled = true;
                 this.button32.Enabled = true;
                 return;
             }
@@ -344,6 +348,9 @@ namespace UserInterface
                
                 MessageBox.Show("Time " + Form1.words[124] + " 00:00~23:59");
                 textBox1.Focus();
+                this.comboBox21.Enabled = true;
+                this.comboBox22.Enabled = true;
+                this.comboBox10.Enabled = true;
                 this.button32.Enabled = true;
                 return;
             }
@@ -351,6 +358,9 @@ namespace UserInterface
             {
                 MessageBox.Show("Time " + Form1.words[124] + " 00:00~23:59");
                 textBox1.Focus();
+                this.comboBox21.Enabled = true;
+                this.comboBox22.Enabled = true;
+                this.comboBox10.Enabled = true;
                 this.button32.Enabled = true;
             }
             else
@@ -361,8 +371,8 @@ namespace UserInterface
 
         /// <summary>
         /// Queries the chosen machine for the selected window, converts the rows to arrays and
-        /// paints them. Precondition: textBox1 holds a valid H:MM, because it is parsed again here
-        /// without a guard. On any failure the form closes.
+        /// paints them. textBox1 is parsed again here, inside the try, since a selection change or
+        /// the refresh timer calls this without button32's check. On any failure the form closes.
         /// </summary>
         private void LoadDBToArray()
         {
@@ -410,42 +420,41 @@ namespace UserInterface
            
              
 
-            // SelectedIndex is -1 only when nothing is chosen. defaultSet sets 0, so in normal use
-            // the end time comes from textBox1, and the start is end minus the range.
-            if (this.comboBox10.SelectedIndex == -1)
-            {
-                DateTime t = DateTime.Now.AddHours(-2);
-                DateTime t1 = DateTime.Now.AddHours(0);
-
-                timeStart = "00:00";
-                timeEnd = "23:59";
-                RangeOneDay = true;
-            }
-            else
-            {
-                int[] time = new int[2];
-                string TimeText = this.textBox1.Text;
-                string[] timeS = TimeText.Split(':');
-                time[0] = Convert.ToInt16(timeS[0]);
-                time[1] = Convert.ToInt16(timeS[1]);
-
-                // The end is the picker's date plus the typed time with seconds at 0. For example,
-                // 2015/05/11 and "14:30" give an end of 2015/05/11 14:30:00. With a 2hr range, the
-                // start is 12:30:00.
-                DateTime t = new DateTime(this.dateTimePicker3.Value.Year, dateTimePicker3.Value.Month, dateTimePicker3.Value.Day, time[0], time[1], 0);
-                timeEnd = t.ToString("yyyy/MM/dd HH:mm:ss");
-
-                timeStart = PastTime(t).ToString("yyyy/MM/dd HH:mm:ss");
-                RangeOneDay = false;
-            }
-
-
-
+            OleDbConnection conn = null;
+            OleDbDataAdapter da = null;
+            DataSet ds = null;
             try
             {
-                OleDbConnection conn = null;
-                OleDbDataAdapter da = null;
-                DataSet ds = null;
+                // SelectedIndex is -1 only when nothing is chosen. defaultSet sets 0, so in normal use
+                // the end time comes from textBox1, and the start is end minus the range.
+                if (this.comboBox10.SelectedIndex == -1)
+                {
+                    DateTime t = DateTime.Now.AddHours(-2);
+                    DateTime t1 = DateTime.Now.AddHours(0);
+
+                    timeStart = "00:00";
+                    timeEnd = "23:59";
+                    RangeOneDay = true;
+                }
+                else
+                {
+                    int[] time = new int[2];
+                    string TimeText = this.textBox1.Text;
+                    string[] timeS = TimeText.Split(':');
+                    time[0] = Convert.ToInt16(timeS[0]);
+                    time[1] = Convert.ToInt16(timeS[1]);
+
+                    // The end is the picker's date plus the typed time with seconds at 0. For example,
+                    // 2015/05/11 and "14:30" give an end of 2015/05/11 14:30:00. With a 2hr range, the
+                    // start is 12:30:00.
+                    DateTime t = new DateTime(this.dateTimePicker3.Value.Year, dateTimePicker3.Value.Month, dateTimePicker3.Value.Day, time[0], time[1], 0);
+                    timeEnd = t.ToString("yyyy/MM/dd HH:mm:ss");
+
+                    timeStart = PastTime(t).ToString("yyyy/MM/dd HH:mm:ss");
+                    RangeOneDay = false;
+                }
+
+
 
                 // Access file Data.mdb beside the executable, opened through the Jet 4.0 provider.
                 string connstr = "Provider=Microsoft.Jet.OLEDB.4.0 ;" + "Data Source=" + Application.StartupPath + "\\Data.mdb" + ";Jet OLEDB:Database Password=";
@@ -504,11 +513,17 @@ namespace UserInterface
             }
             catch
             {
-                // Any failure in opening, querying or converting closes the form before the
-                // message is shown. The return skips painting.
+                // Any failure in parsing the time, opening, querying or converting closes the
+                // form before the message is shown. The return skips painting.
                 this.Close();
                 MessageBox.Show(Form1.words[120] + "!");
                 return;
+            }
+            finally
+            {
+                // The rows stay in the DataSet bound to the hidden grid.
+                if (conn != null) conn.Close();
+                if (da != null) da.Dispose();
             }
 
 
@@ -663,9 +678,9 @@ namespace UserInterface
 
             }
 
-            // With fewer than two rows there is nothing to connect. Returning here skips the
-            // legend and the final assignment, so the grey placeholder stays on screen.
-            if (dt.Length <= 1)
+            // With no row at all there is nothing to show. A single row is the hidden grid's new-row
+            // line alone, which the else below reports as no data.
+            if (dt.Length < 1)
                 return;
 
             if (dt.Length > 1)
@@ -1225,11 +1240,12 @@ namespace UserInterface
             }
         }
         /// <summary>
-        /// Argument 1 shows all four legend entries, and 2-5 show the single matching one. Entries
-        /// that are already visible stay visible.
+        /// Argument 1 shows all four legend entries, and 2-5 show the single matching one. The
+        /// entries shown before are hidden first.
         /// </summary>
         private void ChooseLegend(int i)
         {
+            ClearLegend();
             if (i == 1)
             {
                 Legend1();

@@ -39,6 +39,12 @@ int AdjustTokenPrivileges(void *token, int disable, void *state, int length, voi
     return 1;
 }
 
+int CloseHandle(void *handle)
+{
+    record("CloseHandle", 0, 0);
+    return 1;
+}
+
 int ExitWindowsEx(int flags, int reason)
 {
     record("ExitWindowsEx", flags, reason);

@@ -135,6 +135,15 @@ namespace JaltemexService.Tests
                     Run.Send("TestSoft " + Command);
                     Line.Heard("unit 1 " + Command);
                 }
+                // A command that cannot be built, then a stray short request: polling goes on.
+                Run.Send("TestSoft T0");
+                System.Threading.Thread.Sleep(2000);
+                Line.Type("load 70");
+                Run.Next(m => m.StartsWith("M1,Q1Data,(220.0 220.0 220.0 070 "), 20);
+                Run.Send("Q");
+                System.Threading.Thread.Sleep(2000);
+                Line.Type("load 60");
+                Run.Next(m => m.StartsWith("M1,Q1Data,(220.0 220.0 220.0 060 "), 20);
 
                 string Settings = Path.Combine(Run.Folder, "config.co");
                 File.WriteAllLines(Settings, Config(Line.Link, "24", "http://www.VOIPcheap.com,", "25", "acct,pass", "26", "0912345678", "36", "True,Overload"));

@@ -66,5 +66,34 @@ namespace JaltemexService.Tests
                 Directory.Delete(Folder, true);
             }
         }
+
+        [Fact]
+        public void UninstallEndsWhenTheDataFileCannotBeDeleted()
+        {
+            string Folder = Path.Combine(Path.GetTempPath(), "jaltemex-install-" + Guid.NewGuid().ToString("N"));
+            Checkout.Install(Folder, Checkout.Config());
+            Registry.LocalMachine.CreateSubKey(RunKey).Close();
+            string Path_ = Environment.GetEnvironmentVariable("PATH");
+            Process Tool = null;
+            try
+            {
+                InstallUtil(Folder, "InstallClass.dll");
+                // Windows refuses to delete a file held open; here a folder named Data.mdb is refused.
+                File.Delete(Path.Combine(Folder, "Data.mdb"));
+                Directory.CreateDirectory(Path.Combine(Folder, "Data.mdb"));
+                Environment.SetEnvironmentVariable("PATH", Path.Combine(Checkout.Root, "stubs/cmd") + ":" + Path_);
+                Tool = Checkout.Start("mono", "InstallUtil.exe -u InstallClass.dll", Folder);
+                Assert.True(Tool.WaitForExit(60000), "uninstall still runs");
+                Assert.True(Tool.ExitCode == 0, Tool.StandardOutput.ReadToEnd() + Tool.StandardError.ReadToEnd());
+                Assert.Null(Value());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", Path_);
+                Checkout.Stop(Tool);
+                Registry.LocalMachine.OpenSubKey(RunKey, true).DeleteValue("Jaltemex Power Guardian", false);
+                Directory.Delete(Folder, true);
+            }
+        }
     }
 }

@@ -57,10 +57,11 @@ namespace JaltemexService.Tests
             {
                 Line.StartUps();
                 ConnectOBJ.RS232 Link = new ConnectOBJ.RS232(Line.Link, 2400);
+                Assert.True(Link.TestConnect("Q1,1", true));
+                Assert.True(Link.IsConnect);
                 int Connects = 0;
                 Link.ConnectEventHappen += () => Connects++;
                 Assert.True(Link.TestConnect("Q1,1", true));
-                Assert.True(Link.IsConnect);
                 Assert.Equal(1, Connects);
 
                 Line.StopUps();

@@ -65,6 +65,22 @@ namespace JaltemexService.Tests
         }
 
         [Fact]
+        public void MakeSendByteBuildsTheShutdownAndTestFramesOfEachForm()
+        {
+            object Main = Inside.NewMainThread(Checkout.Config());
+            Assert.Equal("S05R0010\r", Send(Main, "Command", "S05R0010"));
+            Assert.Equal("S05\r", Send(Main, "Command", "S05"));
+
+            Main = Inside.NewMainThread(Checkout.Config("1", "2", "56", "T,5"));
+            Assert.Equal("T\x02\r", Send(Main, "Command", "T,2"));
+            Assert.Equal("S05R0010\x03\r", Send(Main, "Command", "S05R0010,3"));
+            Assert.Equal("S05\x03\r", Send(Main, "Command", "S05,3"));
+            Inside.Set(Main, "tmpSTime", DateTime.Today.ToString("yyyy/MM/dd") + ",2");
+            Inside.Set(Main, "tmpRTime", "01:00,2");
+            Assert.Equal("S05R0055\x02\r", Send(Main, "Q1", "S05---R--,2"));
+        }
+
+        [Fact]
         public void Q1NoiseCheckTakesAJumpOnlyOnItsThirdReplyInARow()
         {
             object Main = Inside.NewMainThread(Checkout.Config());

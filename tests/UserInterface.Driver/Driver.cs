@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -45,6 +46,8 @@ namespace UserInterface.Driver
             {
                 Console.WriteLine((e.InnerException ?? e).ToString());
                 Console.WriteLine("messages: " + string.Join(" | ", Messages));
+                // An export thread may still wait on the window; the failure ends the process.
+                Environment.Exit(1);
                 return 1;
             }
         }
@@ -222,8 +225,11 @@ namespace UserInterface.Driver
             List<string> Shown = Times(Grid);
 
             SaveAs = Path.Combine(Application.StartupPath, "log.txt");
-            Click(Log, "button16");
+            Control[] Held = { Grid, Find<ComboBox>(Log, "comboBox12"), Find<DateTimePicker>(Log, "dateTimePicker1") };
+            Find<Button>(Log, "button16").PerformClick();
+            Expect(Held.All(c => !c.Enabled), "the grid, unit and date held while the export reads them");
             WaitUntil(() => Find<Button>(Log, "button16").Enabled && File.Exists(SaveAs), "the text export to finish");
+            Expect(Held.All(c => c.Enabled), "the grid, unit and date given back");
             Equal(100, Find<ProgressBar>(Log, "progressBar1").Value, "the progress bar");
             string[] Text = File.ReadAllLines(SaveAs);
             Equal("Machine:UPS1", Text[0], "the unit title");
@@ -232,6 +238,7 @@ namespace UserInterface.Driver
             Equal(5 + Written, Text.Length, "one line a row");
             Expect(Text[5].StartsWith(Shown[0] + "\t\t220\t\t\t219\t\t\t70\t\t\t50\t\t\t94\t\t\t25"), "the newest row first, got " + Text[5]);
             WaitUntil(() => LastMessage() == "Export finished! \nFile:" + SaveAs, "the export message");
+            ExportFails(Log, "/proc/log.txt");
 
             Registry.ClassesRoot.CreateSubKey("excel.application");
             try
@@ -246,11 +253,22 @@ namespace UserInterface.Driver
                 Equal("Time\tInput Voltage\tOutput Voltage\tLoad\tFrequency\tBattery Capacity\tTemperature", Sheet[2], "the headers");
                 Equal(3 + Written, Sheet.Length, "one row a grid row");
                 Equal(Shown[0] + "\t220\t219\t70\t50\t94\t25", Sheet[3], "the newest row first");
+                ExportFails(Log, "/proc/log.xls");
             }
             finally
             {
                 Registry.ClassesRoot.DeleteSubKeyTree("excel.application", false);
             }
+        }
+
+        /// <summary>An export to a file that cannot be made tells so, and gives the buttons back.</summary>
+        private static void ExportFails(DataLogForm Log, string File_)
+        {
+            SaveAs = File_;
+            int Before = Messages.Count;
+            Click(Log, "button16");
+            WaitUntil(() => Find<Button>(Log, "button16").Enabled && Messages.Count > Before, "the failed export to end");
+            Expect(!LastMessage().StartsWith("Export finished"), "no finished message for " + File_ + ", got " + LastMessage());
         }
 
         /// <summary>
@@ -303,6 +321,15 @@ namespace UserInterface.Driver
             Range.SetValue(Scope, 10);
             Equal(End, (DateTime)Call(Scope, "PastTime", End), "a range outside the list");
             Equal("0,60,600,32767", string.Join(",", (int[])Call(Scope, "TimeReduce", new double[] { 100, 160, 700, 32867 })), "TimeReduce's offsets");
+
+            Process Find_ = Process.Start(new ProcessStartInfo("find", "/proc/" + Process.GetCurrentProcess().Id + "/fd -lname *Data.mdb") { UseShellExecute = false, RedirectStandardOutput = true });
+            Equal("", Find_.StandardOutput.ReadToEnd(), "Data.mdb left open by the loads");
+
+            Find<TextBox>(Scope, "textBox1").Text = "ab:cd";
+            Find<ComboBox>(Scope, "comboBox10").SelectedIndex = 1;
+            Application.DoEvents();
+            Equal("Cannot load the data!", LastMessage(), "the message for a bad time on a reload");
+            Expect(Scope.IsDisposed, "the window closed");
         }
 
         private static bool Drawn(Bitmap Chart, Color Series)

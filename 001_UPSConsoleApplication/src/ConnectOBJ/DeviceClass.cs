@@ -47,10 +47,9 @@ namespace ConnectOBJ
         }
         protected void SetM_IsConnect(Boolean Connect)
         {
-            // connectHandler is called without a null check, so a connect with no subscriber
-            // throws. This happens before M_IsConnect is set, so the flag stays unchanged.
-            // Disconnecting raises no event.
-            if (Connect==true)
+            // A connect raises the event for its subscribers, if any. Disconnecting raises no
+            // event.
+            if (Connect==true && connectHandler != null)
                 connectHandler(); 
             else
 			{

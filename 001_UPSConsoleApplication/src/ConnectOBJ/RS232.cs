@@ -18,7 +18,7 @@ namespace ConnectOBJ
         protected SerialPort Port;
         protected string Protocol = "Q1";
 
-        public RS232(string PortName, short Baud)
+        public RS232(string PortName, int Baud)
         {
             Port = new SerialPort(PortName, Baud, Parity.None, 8, StopBits.One);
         }

@@ -14,9 +14,11 @@ namespace UPSConsoleApplication
         void t1_Tick(object sender, EventArgs s)
         {
             // The timer is switched off for the whole tick because a tick can block for seconds
-            // (sleeps, mail and SMS sends). It is switched back on at the very end, so ticks never
-            // overlap.
+            // (sleeps, mail and SMS sends). It is switched back on in the finally at the end, also
+            // when the tick throws, so ticks never overlap and polling never stops.
             t1.Enabled = false;
+            try
+            {
 
             ReaseShutdown();
 
@@ -151,9 +153,9 @@ namespace UPSConsoleApplication
                         {
                             #region Q1
                             string TestCommand = "";
-                            // Only a request longer than eight characters is consumed here. A
-                            // shorter non-empty request stays in Getsb, and nothing is sent this
-                            // tick.
+                            // A pending request is consumed here, whatever its length; only a
+                            // "TestSoft" one longer than eight characters is sent, and nothing
+                            // else is sent this tick.
                             if (Net.SocketServerOneTcpUser.Getsb != null && Net.SocketServerOneTcpUser.Getsb != "")
                             {
                                 if (Net.SocketServerOneTcpUser.Getsb.Length > 8)
@@ -162,17 +164,18 @@ namespace UPSConsoleApplication
                                     {
                                         // The command text starts at index 9, which skips the
                                         // eight-character "TestSoft" prefix and one separator. For
-                                        // example, "TestSoft T01" yields "T01".
+                                        // example, "TestSoft T01" yields "T01". The request is
+                                        // cleared first, so one that cannot be built is not tried
+                                        // again on every tick.
                                         TestCommand = Net.SocketServerOneTcpUser.Getsb.Substring(9, Net.SocketServerOneTcpUser.Getsb.Length - 9);
+                                        Net.SocketServerOneTcpUser.Getsb = null;
                                         MakeSendByte(ConfigData[MachineIndex - 1, 1], TestCommand);
                                         ConnOBJ.SetCommand(Q1SendComand, true);
-                                        Net.SocketServerOneTcpUser.Getsb = null;
                                     }
                                     else
                                         TestCommand = "";
-
-                                    Net.SocketServerOneTcpUser.Getsb = null;
                                 }
+                                Net.SocketServerOneTcpUser.Getsb = null;
                             }
                             else
                             {
@@ -673,10 +676,9 @@ namespace UPSConsoleApplication
                                             MachineData0.AddEventToBank(MachineName, 9);
                                             if (EventTrig == 0) EventTrig = 10;
                                         }
-                                        // This tests flag 0 of the previous frame together with
-                                        // flag 1 of the current frame. Both indexes decide when
-                                        // the battery-low countdown is cancelled.
-                                        if (EventString1[0] == 0x31 && EventString2[1] == 0x30) //battery normal
+                                        // Flag 1 going from '1' to '0' is battery recovery; it
+                                        // cancels the battery-low countdown.
+                                        if (EventString1[1] == 0x31 && EventString2[1] == 0x30) //battery normal
                                         {
                                             if (AllSettingData[44] == "True" && inBatLTimer == true)
                                             {
@@ -1025,9 +1027,7 @@ namespace UPSConsoleApplication
                                         if (ErrorCount > 2)
                                         {
                                             ErrorCount = 0;
-                                            // This branch always reports "M1", whatever
-                                            // MachineIndex is.
-                                            NetString = "M1" + ",Machine not connect";
+                                            NetString = "M" + MachineIndex.ToString() + ",Machine not connect";
                                             ConnectStatus[MachineIndex - 1] = false;
                                             stage = StageName.TestCon;
                                             break;
@@ -1304,10 +1304,9 @@ namespace UPSConsoleApplication
                                                     Thread.Sleep(1000);
                                                 }
                                             }
-                                            // This battery-low path checks the power-fail option
-                                            // (field 1 of slot 6), not the battery-low option,
-                                            // before arming the supply shutdown.
-                                            if (barr8[1] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
+                                            // As on the single path, the battery-low option (field
+                                            // 3 of slot 6) arms the supply shutdown.
+                                            if (barr8[3] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
                                             {
                                                 UPSMultiMinute = barr10[1];
                                                 UPSMultiNum = ti;
@@ -1478,10 +1477,9 @@ namespace UPSConsoleApplication
                                             MachineData0.AddEventToBank(MachineName, 9);
                                             if (EventTrig == 0) EventTrig = 10;
                                         }
-                                        // This comparison reads the single-machine buffers
-                                        // EventString1 and EventString2, not this machine's
-                                        // NowData1 and NowData2.
-                                        if (EventString1[0] == 0x31 && EventString2[1] == 0x30) //battery normal
+                                        // Battery recovery of this machine: its flag 1 going
+                                        // from '1' to '0'.
+                                        if (NowData1[1] == 0x31 && NowData2[1] == 0x30) //battery normal
                                         {
                                             if (AllSettingData[44] == "True" && inBatLTimer == true)
                                             {
@@ -1640,7 +1638,7 @@ namespace UPSConsoleApplication
                                                     Thread.Sleep(1000);
                                                 }
                                             }
-                                            if (barr8[1] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
+                                            if (barr8[3] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
                                             {
                                                 UPSMultiMinute = barr10[1];
                                                 UPSMultiNum = ti;
@@ -1827,9 +1825,8 @@ namespace UPSConsoleApplication
                                 else if (ReceiveData.Length == 22 && ReceiveData[0] == 0x23 &&
                                             ReceiveData[6] == 0x20 && ReceiveData[21] == 0x0d)
                                 {
-                                    // Only the first 20 of the 22 bytes are copied. FData[20] and
-                                    // FData[21] keep whatever the last copy left there.
-                                    for (int i = 0; i < ReceiveData.Length - 2; i++)
+                                    // All 22 bytes are copied, the closing CR included.
+                                    for (int i = 0; i < ReceiveData.Length; i++)
                                     {
                                         FData[i] = ReceiveData[i];
                                     }
@@ -2062,35 +2059,38 @@ namespace UPSConsoleApplication
                             sendPort = AllSettingData[26];
                             //OverLoadValue
                             noiseCheckData = System.Convert.ToInt16(C1.Substring(19, 3));
-                            // Unlike the local path, this branch books the overload event and
-                            // sends alerts on every line above 105, not only on the first one.
+                            // As on the local path, the overload event is booked and alerts are
+                            // sent once; EventOverLoad blocks repeats until a reading of 105 or
+                            // below clears it.
                             if (noiseCheckData > 105)
                             {
-                                EventOverLoad = true;
-                                MachineName = "Machine1";
-                                MachineData0.AddEventToBank(MachineName, 8);
-                                if (EventTrig == 0) EventTrig = 10;
-                                barr6 = AllSettingData[20].Split(',');
-                                if (barr6[0] == "True")
+                                if (EventOverLoad == false)
                                 {
-                                    //Send Email
-                                    SendMail(barr1, barr2, barr3, barr6[1]);
-                                }
-                                barr7 = AllSettingData[36].Split(',');
-                                if (barr7[0] == "True")
-                                {
-                                    smsMSg = barr7[1].Replace(" ", "_");
-                                    if (barr4[0].Equals("http://www.clickatell.com/"))
+                                    EventOverLoad = true;
+                                    MachineName = "Machine1";
+                                    MachineData0.AddEventToBank(MachineName, 8);
+                                    if (EventTrig == 0) EventTrig = 10;
+                                    barr6 = AllSettingData[20].Split(',');
+                                    if (barr6[0] == "True")
                                     {
-                                        //Send Sms Clickatell
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        //Send Email
+                                        SendMail(barr1, barr2, barr3, barr6[1]);
                                     }
-                                    else
+                                    barr7 = AllSettingData[36].Split(',');
+                                    if (barr7[0] == "True")
                                     {
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        smsMSg = barr7[1].Replace(" ", "_");
+                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        {
+                                            //Send Sms Clickatell
+                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        }
+                                        else
+                                        {
+                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        }
                                     }
                                 }
-
                             }
                             else
                             {
@@ -2324,7 +2324,7 @@ namespace UPSConsoleApplication
                                     MachineData0.AddEventToBank(MachineName, 9);
                                     if (EventTrig == 0) EventTrig = 10;
                                 }
-                                if (EventString1[0] == 0x31 && EventString2[1] == 0x30) //battery normal
+                                if (EventString1[1] == 0x31 && EventString2[1] == 0x30) //battery normal
                                 {
                                     if (AllSettingData[44] == "True" && inBatLTimer == true)
                                     {
@@ -2848,8 +2848,8 @@ namespace UPSConsoleApplication
                                 if (EventTrig == 0) EventTrig = 10;
                             }
                             // As on the local multi-machine path, battery-normal is judged from
-                            // the single-machine buffers.
-                            if (EventString1[0] == 0x31 && EventString2[1] == 0x30) //battery normal
+                            // this machine's flags.
+                            if (NowData1[1] == 0x31 && NowData2[1] == 0x30) //battery normal
                             {
                                 if (AllSettingData[44] == "True" && inBatLTimer == true)
                                 {
@@ -3119,9 +3119,13 @@ namespace UPSConsoleApplication
             }
             #endregion
 
-            // This is the only place the timer is re-armed. Every `break` inside the switch still
-            // falls through to here.
-            t1.Enabled = true;
+            }
+            finally
+            {
+                // This is the only place the timer is re-armed. Every `break` inside the switch
+                // and every exception still come through here.
+                t1.Enabled = true;
+            }
         }
     }
 }

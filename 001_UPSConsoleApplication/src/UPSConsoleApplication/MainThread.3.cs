@@ -420,8 +420,10 @@ namespace UPSConsoleApplication
                                             if (GUIServerRequest_SetCommand.Substring(6, 1) == "R")
                                             {
 
-                                                DateTime d1 = System.Convert.ToDateTime(tmpSTime);
-                                                DateTime d2 = System.Convert.ToDateTime(tmpRTime);
+                                                // CheckSchedule adds the ",num" suffix to both times
+                                                // in this mode; it is left out here.
+                                                DateTime d1 = System.Convert.ToDateTime(tmpSTime.Split(',')[0]);
+                                                DateTime d2 = System.Convert.ToDateTime(tmpRTime.Split(',')[0]);
 
 
                                                 TimeSpan ex = d2 - d1;
@@ -457,13 +459,13 @@ namespace UPSConsoleApplication
                                                 }
                                                 else
                                                 {
-                                                    // Within range, the four restore digits come from
-                                                    // positions 7 to 10 of cmd[0]. The computed ex2 is
-                                                    // used only for the range test.
-                                                    Q1SendComand[4] = Convert.ToByte(cmd[0][7]);               //0x31
-                                                    Q1SendComand[5] = Convert.ToByte(cmd[0][8]);               //0x32
-                                                    Q1SendComand[6] = Convert.ToByte(cmd[0][9]);               //0x33
-                                                    Q1SendComand[7] = Convert.ToByte(cmd[0][10]);               //0x34
+                                                    // Within range, the four restore digits are the
+                                                    // first four characters of the padded ex2, as on
+                                                    // the plain path.
+                                                    Q1SendComand[4] = Convert.ToByte(ex2[0]);               //0x31
+                                                    Q1SendComand[5] = Convert.ToByte(ex2[1]);               //0x32
+                                                    Q1SendComand[6] = Convert.ToByte(ex2[2]);               //0x33
+                                                    Q1SendComand[7] = Convert.ToByte(ex2[3]);               //0x34
                                                 }
                                                 // The power byte always follows the four restore
                                                 // digits, so this frame is ten bytes long.
@@ -729,9 +731,9 @@ namespace UPSConsoleApplication
                                     Q1SendComand[1] = Convert.ToByte((char)13);
                                     break;
                                 case "S":
-                                    // S requests here are always tested at index 6, so every S
-                                    // request must be at least 7 characters long.
-                                    if (GUIServerRequest_SetCommand.Substring(6, 1) == "R")
+                                    // "SnnRmmmm" carries a restore time, with R at index 3; "Snn"
+                                    // is the delay alone.
+                                    if (GUIServerRequest_SetCommand.Length == 8 && GUIServerRequest_SetCommand.Substring(3, 1) == "R")
                                     {
                                         Q1SendComand = new byte[9];
                                         Q1SendComand[0] = Convert.ToByte('S');                          //0x53
@@ -818,7 +820,9 @@ namespace UPSConsoleApplication
                             switch (GUIServerRequest_SetCommand.Substring(0, 1))
                             {
                                 case "T":
-                                    if (GUIServerRequest_SetCommand == "T")
+                                    // The request carries its ",n" power suffix, so the plain test
+                                    // is told by cmd[0].
+                                    if (cmd[0] == "T")
                                     {
                                         Q1SendComand = new byte[3];
                                         Q1SendComand[0] = Convert.ToByte('T');
@@ -845,7 +849,8 @@ namespace UPSConsoleApplication
                                     Q1SendComand[0] = Convert.ToByte('Q');
                                     break;
                                 case "S":
-                                    if (GUIServerRequest_SetCommand.Substring(6, 1) == "R")
+                                    // "SnnRmmmm,n": R at index 3 marks the restore time.
+                                    if (GUIServerRequest_SetCommand.Substring(3, 1) == "R")
                                     {
                                         Q1SendComand = new byte[10];
                                         Q1SendComand[0] = Convert.ToByte('S');                          //0x53

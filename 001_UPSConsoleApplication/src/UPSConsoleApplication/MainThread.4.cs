@@ -937,7 +937,7 @@ namespace UPSConsoleApplication
                 else
                 {
                     ConnOBJ.DisConnect();
-                    ConnectOBJ.RS232 R = new ConnectOBJ.RS232(ConfigData[MachineIndex - 1, 2], Convert.ToInt16(ConfigData[MachineIndex - 1, 4]));
+                    ConnectOBJ.RS232 R = new ConnectOBJ.RS232(ConfigData[MachineIndex - 1, 2], Convert.ToInt32(ConfigData[MachineIndex - 1, 4]));
                     R.DisConnectEventHappen += new ConnectOBJ.DisConnectEvent(DisConnect);
                     R.ConnectEventHappen += new ConnectOBJ.ConnectEvent(HaveConnect);
                     ConnOBJ = R;
@@ -978,6 +978,8 @@ namespace UPSConsoleApplication
                     string commString = "DELETE FROM Machine0 WHERE date IN ( SELECT TOP " + cnt.ToString() + " date FROM Machine0 ORDER BY date ASC )";
                     comm = new OleDbCommand(commString, conn);
                     int n = comm.ExecuteNonQuery();
+                    comm.Dispose();
+                    conn.Close();
                 }
             }
         }

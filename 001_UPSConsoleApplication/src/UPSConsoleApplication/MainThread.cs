@@ -290,9 +290,9 @@ namespace UPSConsoleApplication
 
             else
             {
-                // The baud rate is read from column 4 of the same machine row; Convert.ToInt16
+                // The baud rate is read from column 4 of the same machine row; Convert.ToInt32
                 // throws if that entry is not a number, which stops the constructor.
-                RS232 X1 = new RS232(ConfigData[MachineIndex - 1, 2], System.Convert.ToInt16(ConfigData[MachineIndex - 1, 4]));
+                RS232 X1 = new RS232(ConfigData[MachineIndex - 1, 2], System.Convert.ToInt32(ConfigData[MachineIndex - 1, 4]));
                 X1.DisConnectEventHappen += new DisConnectEvent(DisConnect);
                 X1.ConnectEventHappen += new ConnectEvent(HaveConnect);
                 ConnOBJ = X1;

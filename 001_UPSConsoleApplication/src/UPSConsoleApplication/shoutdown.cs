@@ -24,6 +24,7 @@ namespace UPSConsoleApplication
 		[StructLayout(LayoutKind.Sequential, Pack=1)]
 		internal struct TokPriv1Luid { public int Count; public long Luid; public int Attr; };
 		[DllImport("kernel32.dll", ExactSpelling=true)] internal static extern IntPtr GetCurrentProcess();
+		[DllImport("kernel32.dll", ExactSpelling=true)] internal static extern bool CloseHandle(IntPtr h);
 
 		[DllImport("advapi32.dll", ExactSpelling=true, SetLastError=true)] 
 		internal static extern bool OpenProcessToken(IntPtr h, int acc, 
@@ -42,7 +43,8 @@ namespace UPSConsoleApplication
 
 		/// <summary>
 		/// The process must enable SeShutdownPrivilege on its own token before ExitWindowsEx will
-		/// shut down or restart. The result of each call is overwritten and never checked.
+		/// shut down or restart. The result of each call is overwritten and never checked; the
+		/// token is closed at the end.
 		/// </summary>
 		public void DoExitWin(int flg)
 		{
@@ -66,6 +68,7 @@ namespace UPSConsoleApplication
 			// flg takes the EWX_ values above, combined with a bitwise OR, such as EWX_SHUTDOWN
 			// with EWX_FORCE.
 			ok=ExitWindowsEx(flg,0);
+			CloseHandle(htok);
 		}
 	}
 }
