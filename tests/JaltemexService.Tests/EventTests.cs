@@ -96,6 +96,28 @@ namespace JaltemexService.Tests
             }
         }
 
+        [Theory]
+        [InlineData("1", "")]
+        [InlineData("2", ",1")]
+        public void ABatteryLowWithUtilityOnArmsTheUpsShutdownByItsOwnOptionAndRecoveryStopsTheCountdown(string Units, string Power)
+        {
+            using (UpsLine Line = new UpsLine(Checkout.NewLink()))
+            using (ServiceRun Run = new ServiceRun(Config(Line.Link, "1", Units, "3", "UPS2,Q1," + Line.Link + ",2,2400", "6", "0,F,0,T,5", "56", "T,.1")))
+            {
+                Line.StartUps(5);
+                Run.Start();
+                Line.Type("load 100");
+                Run.Next(m => m == "M1,Machine connect", 20);
+                Run.Send("TestSoft T05" + Power);
+                Run.Next(m => m == "ShutdownBatL:5", 60);
+                Run.Send("ShutdownFormClose");
+                Run.Next(m => m == "UPSShutdown:.1,1", 10);
+                Run.Send("TestSoft CT" + Power);
+                Run.Next(m => m == "ShutdownBatL Stop", 30);
+                Line.Heard("unit 1 C");
+            }
+        }
+
         [Fact]
         public void TheUpsIsShutDownWhenTheGuiClosesItsFormAndRestoredWhenUtilityComesBack()
         {

@@ -11,6 +11,7 @@ namespace JaltemexService.Tests
     public class RemoteTests
     {
         private const string Q1 = "M1,Q1Data,(221.0 220.0 219.0 045 50.0 2.17 28.0 00000001\r";
+        private const string Overload = "M1,Q1Data,(221.0 220.0 219.0 120 50.0 2.17 28.0 00000001\r";
         private const string Failed = "M1,Q1Data,(000.0 000.0 219.0 045 00.0 2.10 28.0 10000001\r";
 
         private static void SendUntil(RemoteServer Station, string Message, Func<bool> Done, string What)
@@ -35,6 +36,9 @@ namespace JaltemexService.Tests
                     Run.Start();
                     SendUntil(Station, Q1, () => Checkout.Query(Run.Folder, "select * from Machine0 where InputVoltage = 221 and Load = 45").Rows.Count > 0, "the stored reading");
                     Run.Next(m => m == Q1, 10);
+                    SendUntil(Station, Overload, () => Checkout.Events(Run.Folder).Contains(8), "the overload event");
+                    Thread.Sleep(3000);
+                    Assert.Single(Checkout.Events(Run.Folder), 8);
                     SendUntil(Station, Failed, () => Checkout.Events(Run.Folder).Contains(1), "the utility failed event");
 
                     Station.StopService();

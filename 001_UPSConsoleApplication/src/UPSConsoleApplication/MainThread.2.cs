@@ -1027,7 +1027,9 @@ namespace UPSConsoleApplication
                                         if (ErrorCount > 2)
                                         {
                                             ErrorCount = 0;
-                                            NetString = "M" + MachineIndex.ToString() + ",Machine not connect";
+                                            // This branch always reports "M1", whatever
+                                            // MachineIndex is.
+                                            NetString = "M1" + ",Machine not connect";
                                             ConnectStatus[MachineIndex - 1] = false;
                                             stage = StageName.TestCon;
                                             break;
