@@ -53,7 +53,7 @@ namespace JaltemexService.Tests
         {
             string File_ = Path.Combine(Folder, "Data.mdb");
             File.Delete(File_);
-            Execute(Folder, File.ReadAllText(Path.Combine(Root, "001_UPSConsoleApplication/src/Data.sql")));
+            Execute(Folder, File.ReadAllText(Path.Combine(Root, "UPSConsoleApplication/src/Data.sql")));
         }
 
         public static void Execute(string Folder, string Sql)
@@ -100,7 +100,7 @@ namespace JaltemexService.Tests
         /// <summary>The shipped config.co with the given lines replaced.</summary>
         public static string[] Config(params string[] Lines)
         {
-            string[] Config_ = File.ReadAllLines(Path.Combine(Root, "001_UPSConsoleApplication/src/config.co"));
+            string[] Config_ = File.ReadAllLines(Path.Combine(Root, "UPSConsoleApplication/src/config.co"));
             for (int i = 0; i < Lines.Length; i += 2)
                 Config_[int.Parse(Lines[i])] = Lines[i + 1];
             return Config_;
