@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text;
 using DataHub_Library;
 using DataOBJ;
-using UPSConsoleApplication.CommunicationProtocal;
+using UPSConsoleApplication.CommunicationProtocol;
 using Xunit;
 
 namespace JaltemexService.Tests

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
-using UPSConsoleApplication.CommunicationProtocal;
+using UPSConsoleApplication.CommunicationProtocol;
 using Xunit;
 
 namespace JaltemexService.Tests

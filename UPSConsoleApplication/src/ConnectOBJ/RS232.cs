@@ -3,7 +3,7 @@ using System.Collections;
 using System.Diagnostics;
 using System.IO.Ports;
 using System.Threading;
-using UPSConsoleApplication.CommunicationProtocal;
+using UPSConsoleApplication.CommunicationProtocol;
 
 namespace ConnectOBJ
 {

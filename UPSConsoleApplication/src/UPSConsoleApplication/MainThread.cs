@@ -4,7 +4,7 @@ using System.Timers;
 using ConnectOBJ;
 using DataOBJ;
 using DataHub_Library;
-using UPSConsoleApplication.CommunicationProtocal;
+using UPSConsoleApplication.CommunicationProtocol;
 using System.Threading;
 using System.Runtime.InteropServices;
 using System.Data.SqlClient;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace UPSConsoleApplication.CommunicationProtocal
+namespace UPSConsoleApplication.CommunicationProtocol
 {
     /// <summary>
     /// JBUS (Modbus RTU) framing: MakeSendByte lists the frame's bytes as ints, AddCRC closes it
