@@ -181,13 +181,13 @@ namespace JaltemexService.Tests
             File.Copy(Path.Combine(Checkout.Build, "SMSTo.exe"), Path.Combine(Folder, "SMSTo.exe"), true);
             File.Delete(Log);
             object Main = Inside.NewMainThread(Checkout.Config());
-            Inside.Call(Main, "SenSMS", "http://www.every8d.com/", "acct", "pass", "a two", "0912345678", "");
-            Inside.Call(Main, "SenSMS", "http://www.VOIPcheap.com", "acct", "pass", "b", "0912345678", "");
-            Inside.Call(Main, "SenSMS", "http://www.clickatell.com/", "acct", "pass", "c", "0912345678", "api");
-            Inside.Call(Main, "SenSMS", "http://www.clickatell.com/", "acct", "pass", "d", "0912345678", "");
-            Inside.Call(Main, "SenSMS", "http://www.every8d.com/", "ac", "pass", "e", "0912345678", "");
-            Inside.Call(Main, "SenSMS", "http://www.every8d.com/", "acct", "pa", "f", "0912345678", "");
-            Inside.Call(Main, "SenSMS", "http://www.every8d.com/", "acct", "pass", "g", "09", "");
+            Inside.Call(Main, "SendSMS", "http://www.every8d.com/", "acct", "pass", "a two", "0912345678", "");
+            Inside.Call(Main, "SendSMS", "http://www.VOIPcheap.com", "acct", "pass", "b", "0912345678", "");
+            Inside.Call(Main, "SendSMS", "http://www.clickatell.com/", "acct", "pass", "c", "0912345678", "api");
+            Inside.Call(Main, "SendSMS", "http://www.clickatell.com/", "acct", "pass", "d", "0912345678", "");
+            Inside.Call(Main, "SendSMS", "http://www.every8d.com/", "ac", "pass", "e", "0912345678", "");
+            Inside.Call(Main, "SendSMS", "http://www.every8d.com/", "acct", "pa", "f", "0912345678", "");
+            Inside.Call(Main, "SendSMS", "http://www.every8d.com/", "acct", "pass", "g", "09", "");
             Checkout.WaitUntil(() => File.Exists(Log) && File.ReadAllLines(Log).Length >= 3, 20, "three messages");
             System.Threading.Thread.Sleep(2000);
             Assert.Equal(new[]

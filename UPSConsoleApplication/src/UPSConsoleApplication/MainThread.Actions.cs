@@ -73,22 +73,22 @@ namespace UPSConsoleApplication
                 ControlArray = AllSettingData[30].Split(',');
                 if (ControlArray[0] == "True")
                 {
-                    //-------sms APIid info--------
-                    string[] APIinfo = AllSettingData[24].Split(',');
-                    string[] StateAccount = AllSettingData[25].Split(',');
-                    string APIid = AllSettingData[26];
-                    string APIi;
-                    if (APIinfo.Length == 1)
+                    //-------sms info--------
+                    string[] SMSGateway = AllSettingData[24].Split(',');
+                    string[] SMSAccount = AllSettingData[25].Split(',');
+                    string PhoneNum = AllSettingData[26];
+                    string APIID;
+                    if (SMSGateway.Length == 1)
                     {
-                        APIi = "";
+                        APIID = "";
                     }
                     else
                     {
-                        APIi = APIinfo[1];
+                        APIID = SMSGateway[1];
                     }
 
                     string controlInfo = ControlArray[1].Replace(" ", "_");
-                    SenSMS(APIinfo[0], StateAccount[0], StateAccount[1], machineName + ","+ controlInfo, APIid, APIi);
+                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], machineName + ","+ controlInfo, PhoneNum, APIID);
                 }
             }
         }
@@ -128,22 +128,22 @@ namespace UPSConsoleApplication
                 ControlArray = AllSettingData[29].Split(',');
                 if (ControlArray[0] == "True")
                 {
-                    //-------sms APIid info--------
-                    string[] APIinfo = AllSettingData[24].Split(',');
-                    string[] StateAccount = AllSettingData[25].Split(',');
-                    string APIid = AllSettingData[26];
-                    string APIi;
-                    if (APIinfo.Length == 1)
+                    //-------sms info--------
+                    string[] SMSGateway = AllSettingData[24].Split(',');
+                    string[] SMSAccount = AllSettingData[25].Split(',');
+                    string PhoneNum = AllSettingData[26];
+                    string APIID;
+                    if (SMSGateway.Length == 1)
                     {
-                        APIi = "";
+                        APIID = "";
                     }
                     else
                     {
-                        APIi = APIinfo[1];
+                        APIID = SMSGateway[1];
                     }
 
                     string controlInfo = ControlArray[1].Replace(" ", "_");
-                    SenSMS(APIinfo[0], StateAccount[0], StateAccount[1], machineName + ","+ controlInfo, APIid, APIi);
+                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], machineName + ","+ controlInfo, PhoneNum, APIID);
                 }
             }
         }
@@ -195,7 +195,7 @@ namespace UPSConsoleApplication
             }
         }
 
-        private void SenSMS(string URL, string ID, string Password, string Content, string PhoneNum, string APIID)
+        private void SendSMS(string URL, string ID, string Password, string Content, string PhoneNum, string APIID)
         {
             Process process = new Process();
             string Command="";
@@ -326,7 +326,7 @@ namespace UPSConsoleApplication
         private void SingleBatteryCapLowCountTimer_Tick(Object sender, System.EventArgs e)
         {
 
-            string[] preset = AllSettingData[56].Split(',');
+            string[] UPSShutdownSetting = AllSettingData[56].Split(',');
             string[] OSShutBatLowCap = AllSettingData[59].Split(',');
             int stime;
             if (countCap()== true && OSShutBatLowCap[1] == "T" && inSingleCapCountTimer == false)
@@ -347,11 +347,11 @@ namespace UPSConsoleApplication
                     System.Threading.Thread.Sleep(1000);
                 }
                 //-------ups open, then ups turn off ---------
-                if (OSShutBatLowCap[1] == "T" && preset[0] == "T" )
+                if (OSShutBatLowCap[1] == "T" && UPSShutdownSetting[0] == "T" )
                 {
                     if (acpiSwitch == false && UPSControl == true)
                     {
-                        UPSSingleMinute = preset[1];
+                        UPSSingleMinute = UPSShutdownSetting[1];
                         UPSShutdownSingleTimer.Interval = 100;
                         UPSShutdownSingleTimer.Enabled = true;
                         inUPSSingleTimer = false;
@@ -364,7 +364,7 @@ namespace UPSConsoleApplication
         private void MultiBatteryCapLowCountTimer_Tick(Object sender, System.EventArgs e)
         {
 
-            string[] preset = AllSettingData[56].Split(',');
+            string[] UPSShutdownSetting = AllSettingData[56].Split(',');
             string[] OSShutBatLowCap = AllSettingData[59].Split(',');
             int stime;
             if (countCap()==true && OSShutBatLowCap[1] == "T" && inMultiCapCountTimer == false )
@@ -385,11 +385,11 @@ namespace UPSConsoleApplication
                     System.Threading.Thread.Sleep(1000);
                 }
                 //-------ups open, then ups turn off ---------
-                if (OSShutBatLowCap[1] == "T" && preset[0] == "T")
+                if (OSShutBatLowCap[1] == "T" && UPSShutdownSetting[0] == "T")
                 {
                     if (acpiSwitch == false && UPSControl == true)
                     {
-                        UPSMultiMinute = preset[1];
+                        UPSMultiMinute = UPSShutdownSetting[1];
                         UPSShutdownMultiTimer.Interval = 100;
                         UPSShutdownMultiTimer.Enabled = true;
                         inUPSMultiTimer = false;

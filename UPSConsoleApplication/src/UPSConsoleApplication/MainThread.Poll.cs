@@ -66,21 +66,21 @@ namespace UPSConsoleApplication
             int ti;
             byte[] NowData1;
             byte[] NowData2;
-            string[] barr1;
+            string[] FromMail;
             string NowMachineName = "";
             string email;
-            string[] barr2;
-            string[] barr3;
-            string[] barr4;
-            string[] barr5;
-            string[] barr6;
-            string sendPort;
+            string[] MailServer;
+            string[] ToMail;
+            string[] SMSGateway;
+            string[] SMSAccount;
+            string[] MailOption;
+            string PhoneNum;
             int noiseCheckData;
-            string[] barr7;
+            string[] SMSOption;
             string smsMSg;
-            string[] barr8;
-            string[] barr10;
-            string[] barr13;
+            string[] OSShutdownSetting;
+            string[] UPSShutdownSetting;
+            string[] OSShutBatLowCap;
             int NumTime;
             string ShutdownTime;
             string checkValue;
@@ -267,12 +267,12 @@ namespace UPSConsoleApplication
                                     }
 
 
-                                    barr1 = AllSettingData[8].Split(',');
-                                    barr2 = AllSettingData[9].Split(',');
-                                    barr3 = AllSettingData[10].Split(',');
-                                    barr4 = AllSettingData[24].Split(',');
-                                    barr5 = AllSettingData[25].Split(',');
-                                    sendPort = AllSettingData[26];
+                                    FromMail = AllSettingData[8].Split(',');
+                                    MailServer = AllSettingData[9].Split(',');
+                                    ToMail = AllSettingData[10].Split(',');
+                                    SMSGateway = AllSettingData[24].Split(',');
+                                    SMSAccount = AllSettingData[25].Split(',');
+                                    PhoneNum = AllSettingData[26];
                                     //Event - OverLoad Start
                                     noiseCheckData = System.Convert.ToInt16(String1.Substring(19, 3));
                                     // A value above 105 raises the overload event once.
@@ -312,24 +312,24 @@ namespace UPSConsoleApplication
                                             // not restarted.
                                             if (EventTrig == 0) EventTrig = 10;
 
-                                            barr6 = AllSettingData[20].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[20].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                SendMail(barr1, barr2, barr3, barr6[1]);
+                                                SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                             }
-                                            barr7 = AllSettingData[36].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[36].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
-                                                smsMSg = barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                         }
@@ -386,15 +386,15 @@ namespace UPSConsoleApplication
                                         if (EventString1[0] == 0x31) //inPutFault
                                         {/// power off ////
                                             ShutdownTime = "";
-                                            barr8 = AllSettingData[6].Split(',');
-                                            barr10 = AllSettingData[56].Split(',');
+                                            OSShutdownSetting = AllSettingData[6].Split(',');
+                                            UPSShutdownSetting = AllSettingData[56].Split(',');
                                             // The OS shutdown for power failure starts only when
                                             // it is enabled ("T" in field 1 of slot 6), ACPI
                                             // handling is off, and no power-fail countdown is
                                             // already running.
-                                            if (barr8[1] == "T" && acpiSwitch == false && inPFTimer == false)
+                                            if (OSShutdownSetting[1] == "T" && acpiSwitch == false && inPFTimer == false)
                                             {
-                                                checkValue = barr8[2];
+                                                checkValue = OSShutdownSetting[2];
 
                                                 // A power-fail delay of "0" starts no OS timer and
                                                 // announces nothing. Compare battery low, where "0"
@@ -427,9 +427,9 @@ namespace UPSConsoleApplication
                                             // ms interval makes its handler run almost at once,
                                             // and inUPSSingleTimer is cleared so that handler
                                             // starts from scratch.
-                                            if (barr8[1] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
+                                            if (OSShutdownSetting[1] == "T" && UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl == true)
                                             {
-                                                UPSSingleMinute = barr10[1];
+                                                UPSSingleMinute = UPSShutdownSetting[1];
                                                 UPSShutdownSingleTimer.Interval = 100;
                                                 UPSShutdownSingleTimer.Enabled = true;
                                                 inUPSSingleTimer = false;
@@ -437,39 +437,39 @@ namespace UPSConsoleApplication
                                             // EventPowerOff stays set here; nothing in this method
                                             // clears it.
                                             EventPowerOff = true;
-                                            barr6 = AllSettingData[16].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[16].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                SendMail(barr1, barr2, barr3, barr6[1]);
+                                                SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                             }
 
-                                            barr7 = AllSettingData[32].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[32].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                         }
                                         if (EventString1[1] == 0x31) //BatLow
                                         {/// Battery Low 
                                             ShutdownTime = "";
-                                            barr8 = AllSettingData[6].Split(',');
-                                            barr10 = AllSettingData[56].Split(',');
-                                            if (barr8[3] == "T" && acpiSwitch == false && inBatLTimer == false)
+                                            OSShutdownSetting = AllSettingData[6].Split(',');
+                                            UPSShutdownSetting = AllSettingData[56].Split(',');
+                                            if (OSShutdownSetting[3] == "T" && acpiSwitch == false && inBatLTimer == false)
                                             {
                                                 // Field 4 of slot 6 holds the battery-low delay in
                                                 // minutes.
-                                                checkValue = barr8[4];
+                                                checkValue = OSShutdownSetting[4];
 
                                                 if (checkValue != "0")
                                                 {
@@ -493,33 +493,33 @@ namespace UPSConsoleApplication
                                                     Thread.Sleep(1000);
                                                 }
                                             }
-                                            if (barr8[3] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
+                                            if (OSShutdownSetting[3] == "T" && UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl == true)
                                             {
-                                                UPSSingleMinute = barr10[1];
+                                                UPSSingleMinute = UPSShutdownSetting[1];
                                                 UPSShutdownSingleTimer.Interval = 100;
                                                 UPSShutdownSingleTimer.Enabled = true;
                                                 inUPSSingleTimer = false;
                                             }
 
-                                            barr6 = AllSettingData[17].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[17].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                SendMail(barr1, barr2, barr3, barr6[1]);
+                                                SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                             }
-                                            barr7 = AllSettingData[33].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[33].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                         }
@@ -528,13 +528,13 @@ namespace UPSConsoleApplication
                                         // low and no count is already running.
                                         if (inSingleCapCountTimer == false && countCap() == true)
                                         {
-                                            barr13 = AllSettingData[59].Split(',');
+                                            OSShutBatLowCap = AllSettingData[59].Split(',');
                                             // Inner and outer tests are the same condition, so the
                                             // inner block runs exactly when the outer one does.
-                                            if (barr13[1] == "T" && acpiSwitch == false)
+                                            if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                             {
                                                 //Cap Low Timer On
-                                                if (barr13[1] == "T" && acpiSwitch == false)
+                                                if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                                 {
                                                     SingleBatteryCapLowCountTimer.Enabled = true;
                                                     SingleBatteryCapLowCountTimer.Interval = 100;
@@ -543,49 +543,49 @@ namespace UPSConsoleApplication
                                         }
                                         if (EventString1[3] == 0x31)
                                         {/// Event 4
-                                            barr6 = AllSettingData[21].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[21].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                SendMail(barr1, barr2, barr3, barr6[1]);
+                                                SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                             }
-                                            barr7 = AllSettingData[37].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[37].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                         }
                                         if (EventString1[5] == 0x31)
                                         {/// Event 6
-                                            barr6 = AllSettingData[22].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[22].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                SendMail(barr1, barr2, barr3, barr6[1]);
+                                                SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                             }
-                                            barr7 = AllSettingData[38].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[38].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                         }
@@ -633,44 +633,44 @@ namespace UPSConsoleApplication
                                                 inPFTimer = false;
                                                 OSShutdownPowerFailueTimer.Enabled = false;
                                                 UPSShutdownSingleTimer.Enabled = false;
-                                                barr8 = AllSettingData[6].Split(',');
-                                                barr10 = AllSettingData[56].Split(',');
+                                                OSShutdownSetting = AllSettingData[6].Split(',');
+                                                UPSShutdownSetting = AllSettingData[56].Split(',');
                                                 // The supply's own shutdown is withdrawn only if its
                                                 // timer has already acted (inUPSSingleTimer is
                                                 // true). "1" selects the single-machine form of the
                                                 // call.
-                                                if (barr10[0] == "T" && acpiSwitch == false && UPSControl && inUPSSingleTimer == true)
+                                                if (UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl && inUPSSingleTimer == true)
                                                 {
                                                     UPSShutdownClose("1", true);
                                                 }
                                                 // Connected clients are told to stop their countdown
                                                 // display only when one of the two shutdown options
                                                 // is enabled.
-                                                if (barr8[1] == "T" || barr10[0] == "T")
+                                                if (OSShutdownSetting[1] == "T" || UPSShutdownSetting[0] == "T")
                                                 {
                                                     Socket.ServerSendCommand("ShutdownPF Stop");
                                                     Thread.Sleep(1000);
                                                 }
                                             }
-                                            barr6 = AllSettingData[18].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[18].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                SendMail(barr1, barr2, barr3, barr6[1]);
+                                                SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                             }
-                                            barr7 = AllSettingData[34].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[34].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 9);
@@ -685,13 +685,13 @@ namespace UPSConsoleApplication
                                                 inBatLTimer = false;
                                                 OSShutdownBatteryLowTimer.Enabled = false;
                                                 UPSShutdownSingleTimer.Enabled = false;
-                                                barr8 = AllSettingData[6].Split(',');
-                                                barr10 = AllSettingData[56].Split(',');
-                                                if (barr10[0] == "T" && acpiSwitch == false && UPSControl && inUPSSingleTimer == true)
+                                                OSShutdownSetting = AllSettingData[6].Split(',');
+                                                UPSShutdownSetting = AllSettingData[56].Split(',');
+                                                if (UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl && inUPSSingleTimer == true)
                                                 {
                                                     UPSShutdownClose("1", true);
                                                 }
-                                                if (barr8[3] == "T" || barr10[0] == "T")
+                                                if (OSShutdownSetting[3] == "T" || UPSShutdownSetting[0] == "T")
                                                 {
                                                     Socket.ServerSendCommand("ShutdownBatL Stop");
                                                     Thread.Sleep(1000);
@@ -711,13 +711,13 @@ namespace UPSConsoleApplication
 
                                             OSShutdownBatteryCapLowTimer.Enabled = false;
                                             UPSShutdownSingleTimer.Enabled = false;
-                                            barr13 = AllSettingData[59].Split(',');
-                                            barr10 = AllSettingData[56].Split(',');
-                                            if (barr10[0] == "T" && acpiSwitch == false && UPSControl && inUPSSingleTimer == true)
+                                            OSShutBatLowCap = AllSettingData[59].Split(',');
+                                            UPSShutdownSetting = AllSettingData[56].Split(',');
+                                            if (UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl && inUPSSingleTimer == true)
                                             {
                                                 UPSShutdownClose("1", true);
                                             }
-                                            if (barr13[1] == "T" || barr10[0] == "T")
+                                            if (OSShutBatLowCap[1] == "T" || UPSShutdownSetting[0] == "T")
                                             {
                                                 Socket.ServerSendCommand("ShutdownBatCL Stop");
                                                 Thread.Sleep(1000);
@@ -729,36 +729,36 @@ namespace UPSConsoleApplication
                                         // books event 1.
                                         if (EventString1[0] == 0x30 && EventString2[0] == 0x31)
                                         {/// Event 1==0, Event 2==1
-                                            barr6 = AllSettingData[16].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[16].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                SendMail(barr1, barr2, barr3, barr6[1]);
+                                                SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                             }
-                                            barr7 = AllSettingData[32].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[32].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 1);
                                             if (EventTrig == 0) EventTrig = 10;
 
                                             ShutdownTime = "";
-                                            barr8 = AllSettingData[6].Split(',');
-                                            barr10 = AllSettingData[56].Split(',');
-                                            if (barr8[1] == "T" && acpiSwitch == false && inPFTimer == false)
+                                            OSShutdownSetting = AllSettingData[6].Split(',');
+                                            UPSShutdownSetting = AllSettingData[56].Split(',');
+                                            if (OSShutdownSetting[1] == "T" && acpiSwitch == false && inPFTimer == false)
                                             {
-                                                checkValue = barr8[2];
+                                                checkValue = OSShutdownSetting[2];
 
                                                 if (checkValue != "0")
                                                 {
@@ -776,9 +776,9 @@ namespace UPSConsoleApplication
                                                     Thread.Sleep(1000);
                                                 }
                                             }
-                                            if (barr8[1] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
+                                            if (OSShutdownSetting[1] == "T" && UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl == true)
                                             {
-                                                UPSSingleMinute = barr10[1];
+                                                UPSSingleMinute = UPSShutdownSetting[1];
                                                 UPSShutdownSingleTimer.Interval = 100;
                                                 UPSShutdownSingleTimer.Enabled = true;
                                                 inUPSSingleTimer = false;
@@ -792,36 +792,36 @@ namespace UPSConsoleApplication
 
                                             EventBatteryLow = true;
 
-                                            barr6 = AllSettingData[17].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[17].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                SendMail(barr1, barr2, barr3, barr6[1]);
+                                                SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                             }
-                                            barr7 = AllSettingData[33].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[33].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 2);
                                             if (EventTrig == 0) EventTrig = 10;
 
                                             ShutdownTime = "";
-                                            barr8 = AllSettingData[6].Split(',');
-                                            barr10 = AllSettingData[56].Split(',');
-                                            if (barr8[3] == "T" && acpiSwitch == false && inBatLTimer == false)
+                                            OSShutdownSetting = AllSettingData[6].Split(',');
+                                            UPSShutdownSetting = AllSettingData[56].Split(',');
+                                            if (OSShutdownSetting[3] == "T" && acpiSwitch == false && inBatLTimer == false)
                                             {
-                                                checkValue = barr8[4];
+                                                checkValue = OSShutdownSetting[4];
 
                                                 if (checkValue != "0")
                                                 {
@@ -845,9 +845,9 @@ namespace UPSConsoleApplication
                                                     Thread.Sleep(1000);
                                                 }
                                             }
-                                            if (barr8[3] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
+                                            if (OSShutdownSetting[3] == "T" && UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl == true)
                                             {
-                                                UPSSingleMinute = barr10[1];
+                                                UPSSingleMinute = UPSShutdownSetting[1];
                                                 UPSShutdownSingleTimer.Interval = 100;
                                                 UPSShutdownSingleTimer.Enabled = true;
                                                 inUPSSingleTimer = false;
@@ -855,11 +855,11 @@ namespace UPSConsoleApplication
                                         }
                                         if (inSingleCapCountTimer == false && countCap() == true)
                                         {
-                                            barr13 = AllSettingData[59].Split(',');
-                                            if (barr13[1] == "T" && acpiSwitch == false)
+                                            OSShutBatLowCap = AllSettingData[59].Split(',');
+                                            if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                             {
                                                 //Cap Low Timer On
-                                                if (barr13[1] == "T" && acpiSwitch == false)
+                                                if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                                 {
                                                     SingleBatteryCapLowCountTimer.Enabled = true;
                                                     SingleBatteryCapLowCountTimer.Interval = 100;
@@ -868,25 +868,25 @@ namespace UPSConsoleApplication
                                         }
                                         if (EventString1[3] == 0x30 && EventString2[3] == 0x31) //Replace Battery
                                         {/// Event 4
-                                            barr6 = AllSettingData[21].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[21].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                SendMail(barr1, barr2, barr3, barr6[1]);
+                                                SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                             }
-                                            barr7 = AllSettingData[37].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[37].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 4);
@@ -894,25 +894,25 @@ namespace UPSConsoleApplication
                                         }
                                         if (EventString1[5] == 0x30 && EventString2[5] == 0x31) //Overload
                                         {/// Event 6
-                                            barr6 = AllSettingData[22].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[22].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                SendMail(barr1, barr2, barr3, barr6[1]);
+                                                SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                             }
-                                            barr7 = AllSettingData[38].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[38].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 6);
@@ -1131,12 +1131,12 @@ namespace UPSConsoleApplication
                                         NowMachineName = ConfigData[3, 0];
                                     }
 
-                                    barr1 = AllSettingData[8].Split(',');
-                                    barr2 = AllSettingData[9].Split(',');
-                                    barr3 = AllSettingData[10].Split(',');
-                                    barr4 = AllSettingData[24].Split(',');
-                                    barr5 = AllSettingData[25].Split(',');
-                                    sendPort = AllSettingData[26];
+                                    FromMail = AllSettingData[8].Split(',');
+                                    MailServer = AllSettingData[9].Split(',');
+                                    ToMail = AllSettingData[10].Split(',');
+                                    SMSGateway = AllSettingData[24].Split(',');
+                                    SMSAccount = AllSettingData[25].Split(',');
+                                    PhoneNum = AllSettingData[26];
                                     //Event - OverLoad Start
                                     noiseCheckData = System.Convert.ToInt16(String1.Substring(19, 3));
                                     if (noiseCheckData > 105)
@@ -1145,25 +1145,25 @@ namespace UPSConsoleApplication
                                         {
                                             EventOverLoad = true;
 
-                                            barr6 = AllSettingData[20].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[20].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                email = NowMachineName + " " + barr6[1];
-                                                SendMail(barr1, barr2, barr3, email);
+                                                email = NowMachineName + " " + MailOption[1];
+                                                SendMail(FromMail, MailServer, ToMail, email);
                                             }
-                                            barr7 = AllSettingData[36].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[36].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
-                                                smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 8);
@@ -1217,11 +1217,11 @@ namespace UPSConsoleApplication
                                         if (NowData1[0] == 0x31) //inPutFault
                                         {/// power off ////
                                             ShutdownTime = "";
-                                            barr8 = AllSettingData[6].Split(',');
-                                            barr10 = AllSettingData[56].Split(',');
-                                            if (barr8[1] == "T" && acpiSwitch == false && inPFTimer == false)
+                                            OSShutdownSetting = AllSettingData[6].Split(',');
+                                            UPSShutdownSetting = AllSettingData[56].Split(',');
+                                            if (OSShutdownSetting[1] == "T" && acpiSwitch == false && inPFTimer == false)
                                             {
-                                                checkValue = barr8[2];
+                                                checkValue = OSShutdownSetting[2];
 
                                                 if (checkValue != "0")
                                                 {
@@ -1240,37 +1240,37 @@ namespace UPSConsoleApplication
                                                     Thread.Sleep(1000);
                                                 }
                                             }
-                                            if (barr8[1] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
+                                            if (OSShutdownSetting[1] == "T" && UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl == true)
                                             {
                                                 // UPSMultiNum records which machine started the
                                                 // supply shutdown, so its handler and the recovery
                                                 // path act on that machine.
-                                                UPSMultiMinute = barr10[1];
+                                                UPSMultiMinute = UPSShutdownSetting[1];
                                                 UPSMultiNum = ti;
                                                 UPSShutdownMultiTimer.Interval = 100;
                                                 UPSShutdownMultiTimer.Enabled = true;
                                                 inUPSMultiTimer = false;
                                             }
                                             EventPowerOff = true;
-                                            barr6 = AllSettingData[16].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[16].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                email = NowMachineName + " " + barr6[1];
-                                                SendMail(barr1, barr2, barr3, email);
+                                                email = NowMachineName + " " + MailOption[1];
+                                                SendMail(FromMail, MailServer, ToMail, email);
                                             }
-                                            barr7 = AllSettingData[32].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[32].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
-                                                smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
 
@@ -1278,11 +1278,11 @@ namespace UPSConsoleApplication
                                         if (NowData1[1] == 0x31) //BatLow
                                         {/// Battery Low 
                                             ShutdownTime = "";
-                                            barr8 = AllSettingData[6].Split(',');
-                                            barr10 = AllSettingData[56].Split(',');
-                                            if (barr8[3] == "T" && acpiSwitch == false && inBatLTimer == false)
+                                            OSShutdownSetting = AllSettingData[6].Split(',');
+                                            UPSShutdownSetting = AllSettingData[56].Split(',');
+                                            if (OSShutdownSetting[3] == "T" && acpiSwitch == false && inBatLTimer == false)
                                             {
-                                                checkValue = barr8[4];
+                                                checkValue = OSShutdownSetting[4];
 
                                                 if (checkValue != "0")
                                                 {
@@ -1308,44 +1308,44 @@ namespace UPSConsoleApplication
                                             }
                                             // As on the single path, the battery-low option (field
                                             // 3 of slot 6) arms the supply shutdown.
-                                            if (barr8[3] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
+                                            if (OSShutdownSetting[3] == "T" && UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl == true)
                                             {
-                                                UPSMultiMinute = barr10[1];
+                                                UPSMultiMinute = UPSShutdownSetting[1];
                                                 UPSMultiNum = ti;
                                                 UPSShutdownMultiTimer.Interval = 100;
                                                 UPSShutdownMultiTimer.Enabled = true;
                                                 inUPSMultiTimer = false;
                                             }
-                                            barr6 = AllSettingData[17].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[17].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                email = NowMachineName + " " + barr6[1];
-                                                SendMail(barr1, barr2, barr3, email);
+                                                email = NowMachineName + " " + MailOption[1];
+                                                SendMail(FromMail, MailServer, ToMail, email);
                                             }
-                                            barr7 = AllSettingData[33].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[33].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
-                                                smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                         }
 
                                         if (inMultiCapCountTimer == false && countCap() == true)
                                         {
-                                            barr13 = AllSettingData[59].Split(',');
-                                            if (barr13[1] == "T" && acpiSwitch == false)
+                                            OSShutBatLowCap = AllSettingData[59].Split(',');
+                                            if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                             {
                                                 //Cap Low Timer On
-                                                if (barr13[1] == "T" && acpiSwitch == false)
+                                                if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                                 {
                                                     MultiBatteryCapLowCountTimer.Enabled = true;
                                                     MultiBatteryCapLowCountTimer.Interval = 100;
@@ -1354,50 +1354,50 @@ namespace UPSConsoleApplication
                                         }
                                         if (NowData1[3] == 0x31)
                                         {/// Event 4
-                                            barr6 = AllSettingData[21].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[21].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                email = NowMachineName + " " + barr6[1];
-                                                SendMail(barr1, barr2, barr3, email);
+                                                email = NowMachineName + " " + MailOption[1];
+                                                SendMail(FromMail, MailServer, ToMail, email);
                                             }
-                                            barr7 = AllSettingData[37].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[37].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
-                                                smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                         }
                                         if (NowData1[5] == 0x31)
                                         {/// Event 6
-                                            barr6 = AllSettingData[22].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[22].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                email = NowMachineName + " " + barr6[1];
-                                                SendMail(barr1, barr2, barr3, email);
+                                                email = NowMachineName + " " + MailOption[1];
+                                                SendMail(FromMail, MailServer, ToMail, email);
                                             }
-                                            barr7 = AllSettingData[38].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[38].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                         }
@@ -1443,37 +1443,37 @@ namespace UPSConsoleApplication
                                                 inPFTimer = false;
                                                 OSShutdownPowerFailueTimer.Enabled = false;
                                                 UPSShutdownMultiTimer.Enabled = false;
-                                                barr8 = AllSettingData[6].Split(',');
-                                                barr10 = AllSettingData[56].Split(',');
-                                                if (barr10[0] == "T" && acpiSwitch == false && UPSControl && inUPSMultiTimer == true)
+                                                OSShutdownSetting = AllSettingData[6].Split(',');
+                                                UPSShutdownSetting = AllSettingData[56].Split(',');
+                                                if (UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl && inUPSMultiTimer == true)
                                                 {
                                                     UPSShutdownClose(ti.ToString(), false);
                                                 }
-                                                if (barr8[1] == "T" || barr10[0] == "T")
+                                                if (OSShutdownSetting[1] == "T" || UPSShutdownSetting[0] == "T")
                                                 {
                                                     Socket.ServerSendCommand("ShutdownPF Stop");
                                                     Thread.Sleep(1000);
                                                 }
                                             }
-                                            barr6 = AllSettingData[18].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[18].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                email = NowMachineName + " " + barr6[1];
-                                                SendMail(barr1, barr2, barr3, email);
+                                                email = NowMachineName + " " + MailOption[1];
+                                                SendMail(FromMail, MailServer, ToMail, email);
                                             }
-                                            barr7 = AllSettingData[34].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[34].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
-                                                smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 9);
@@ -1488,13 +1488,13 @@ namespace UPSConsoleApplication
                                                 inBatLTimer = false;
                                                 OSShutdownBatteryLowTimer.Enabled = false;
                                                 UPSShutdownMultiTimer.Enabled = false;
-                                                barr8 = AllSettingData[6].Split(',');
-                                                barr10 = AllSettingData[56].Split(',');
-                                                if (barr10[0] == "T" && acpiSwitch == false && UPSControl && inUPSMultiTimer == true)
+                                                OSShutdownSetting = AllSettingData[6].Split(',');
+                                                UPSShutdownSetting = AllSettingData[56].Split(',');
+                                                if (UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl && inUPSMultiTimer == true)
                                                 {
                                                     UPSShutdownClose(ti.ToString(), false);
                                                 }
-                                                if (barr8[3] == "T" || barr10[0] == "T")
+                                                if (OSShutdownSetting[3] == "T" || UPSShutdownSetting[0] == "T")
                                                 {
                                                     Socket.ServerSendCommand("ShutdownBatL Stop");
                                                     Thread.Sleep(1000);
@@ -1511,13 +1511,13 @@ namespace UPSConsoleApplication
 
                                             OSShutdownBatteryCapLowTimer.Enabled = false;
                                             UPSShutdownMultiTimer.Enabled = false;
-                                            barr13 = AllSettingData[59].Split(',');
-                                            barr10 = AllSettingData[56].Split(',');
-                                            if (barr10[0] == "T" && acpiSwitch == false && UPSControl && inUPSMultiTimer == true)
+                                            OSShutBatLowCap = AllSettingData[59].Split(',');
+                                            UPSShutdownSetting = AllSettingData[56].Split(',');
+                                            if (UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl && inUPSMultiTimer == true)
                                             {
                                                 UPSShutdownClose(ti.ToString(), false);
                                             }
-                                            if (barr13[1] == "T" || barr10[0] == "T")
+                                            if (OSShutBatLowCap[1] == "T" || UPSShutdownSetting[0] == "T")
                                             {
                                                 Socket.ServerSendCommand("ShutdownBatCL Stop");
                                                 Thread.Sleep(1000);
@@ -1526,36 +1526,36 @@ namespace UPSConsoleApplication
 
                                         if (NowData1[0] == 0x30 && NowData2[0] == 0x31)
                                         {/// Event 1==0, Event 2==1
-                                            barr6 = AllSettingData[16].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[16].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                email = NowMachineName + " " + barr6[1];
-                                                SendMail(barr1, barr2, barr3, email);
+                                                email = NowMachineName + " " + MailOption[1];
+                                                SendMail(FromMail, MailServer, ToMail, email);
                                             }
-                                            barr7 = AllSettingData[32].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[32].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
-                                                smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 1);
                                             if (EventTrig == 0) EventTrig = 10;
 
                                             ShutdownTime = "";
-                                            barr8 = AllSettingData[6].Split(',');
-                                            barr10 = AllSettingData[56].Split(',');
-                                            if (barr8[1] == "T" && acpiSwitch == false && inPFTimer == false)
+                                            OSShutdownSetting = AllSettingData[6].Split(',');
+                                            UPSShutdownSetting = AllSettingData[56].Split(',');
+                                            if (OSShutdownSetting[1] == "T" && acpiSwitch == false && inPFTimer == false)
                                             {
-                                                checkValue = barr8[2];
+                                                checkValue = OSShutdownSetting[2];
 
                                                 if (checkValue != "0")
                                                 {
@@ -1573,9 +1573,9 @@ namespace UPSConsoleApplication
                                                     Thread.Sleep(1000);
                                                 }
                                             }
-                                            if (barr8[1] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
+                                            if (OSShutdownSetting[1] == "T" && UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl == true)
                                             {
-                                                UPSMultiMinute = barr10[1];
+                                                UPSMultiMinute = UPSShutdownSetting[1];
                                                 UPSMultiNum = ti;
                                                 UPSShutdownMultiTimer.Interval = 100;
                                                 UPSShutdownMultiTimer.Enabled = true;
@@ -1587,36 +1587,36 @@ namespace UPSConsoleApplication
 
                                             EventBatteryLow = true;
 
-                                            barr6 = AllSettingData[17].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[17].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                email = NowMachineName + " " + barr6[1];
-                                                SendMail(barr1, barr2, barr3, email);
+                                                email = NowMachineName + " " + MailOption[1];
+                                                SendMail(FromMail, MailServer, ToMail, email);
                                             }
-                                            barr7 = AllSettingData[33].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[33].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
-                                                smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 2);
                                             if (EventTrig == 0) EventTrig = 10;
 
                                             ShutdownTime = "";
-                                            barr8 = AllSettingData[6].Split(',');
-                                            barr10 = AllSettingData[56].Split(',');
-                                            if (barr8[3] == "T" && acpiSwitch == false && inBatLTimer == false)
+                                            OSShutdownSetting = AllSettingData[6].Split(',');
+                                            UPSShutdownSetting = AllSettingData[56].Split(',');
+                                            if (OSShutdownSetting[3] == "T" && acpiSwitch == false && inBatLTimer == false)
                                             {
-                                                checkValue = barr8[4];
+                                                checkValue = OSShutdownSetting[4];
 
                                                 if (checkValue != "0")
                                                 {
@@ -1640,9 +1640,9 @@ namespace UPSConsoleApplication
                                                     Thread.Sleep(1000);
                                                 }
                                             }
-                                            if (barr8[3] == "T" && barr10[0] == "T" && acpiSwitch == false && UPSControl == true)
+                                            if (OSShutdownSetting[3] == "T" && UPSShutdownSetting[0] == "T" && acpiSwitch == false && UPSControl == true)
                                             {
-                                                UPSMultiMinute = barr10[1];
+                                                UPSMultiMinute = UPSShutdownSetting[1];
                                                 UPSMultiNum = ti;
                                                 UPSShutdownMultiTimer.Interval = 100;
                                                 UPSShutdownMultiTimer.Enabled = true;
@@ -1652,11 +1652,11 @@ namespace UPSConsoleApplication
                                         }
                                         if (inMultiCapCountTimer == false && countCap() == true)
                                         {
-                                            barr13 = AllSettingData[59].Split(',');
-                                            if (barr13[1] == "T" && acpiSwitch == false)
+                                            OSShutBatLowCap = AllSettingData[59].Split(',');
+                                            if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                             {
                                                 //Cap Low Timer On
-                                                if (barr13[1] == "T" && acpiSwitch == false)
+                                                if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                                 {
                                                     MultiBatteryCapLowCountTimer.Enabled = true;
                                                     MultiBatteryCapLowCountTimer.Interval = 100;
@@ -1665,25 +1665,25 @@ namespace UPSConsoleApplication
                                         }
                                         if (NowData1[3] == 0x30 && NowData2[3] == 0x31) //Replace Battery
                                         {/// Event 4
-                                            barr6 = AllSettingData[21].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[21].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                email = NowMachineName + " " + barr6[1];
-                                                SendMail(barr1, barr2, barr3, email);
+                                                email = NowMachineName + " " + MailOption[1];
+                                                SendMail(FromMail, MailServer, ToMail, email);
                                             }
-                                            barr7 = AllSettingData[37].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[37].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
-                                                smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 4);
@@ -1692,26 +1692,26 @@ namespace UPSConsoleApplication
                                         }
                                         if (NowData1[5] == 0x30 && NowData2[5] == 0x31) //Overload
                                         {/// Event 6
-                                            barr6 = AllSettingData[22].Split(',');
-                                            if (barr6[0] == "True")
+                                            MailOption = AllSettingData[22].Split(',');
+                                            if (MailOption[0] == "True")
                                             {
                                                 //Send Email
-                                                email = NowMachineName + " " + barr6[1];
-                                                SendMail(barr1, barr2, barr3, email);
+                                                email = NowMachineName + " " + MailOption[1];
+                                                SendMail(FromMail, MailServer, ToMail, email);
                                             }
-                                            barr7 = AllSettingData[38].Split(',');
-                                            if (barr7[0] == "True")
+                                            SMSOption = AllSettingData[38].Split(',');
+                                            if (SMSOption[0] == "True")
                                             {
 
-                                                smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                                if (barr4[0].Equals("http://www.clickatell.com/"))
+                                                smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                                if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                                 {
                                                     //Send Sms Clickatell
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                                 }
                                                 else
                                                 {
-                                                    SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                                    SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                                 }
                                             }
                                             MachineData0.AddEventToBank(MachineName, 6);
@@ -2053,12 +2053,12 @@ namespace UPSConsoleApplication
                             CompareData = System.Text.Encoding.ASCII.GetBytes(C1.Substring(38, 8));
 
 
-                            barr1 = AllSettingData[8].Split(',');
-                            barr2 = AllSettingData[9].Split(',');
-                            barr3 = AllSettingData[10].Split(',');
-                            barr4 = AllSettingData[24].Split(',');
-                            barr5 = AllSettingData[25].Split(',');
-                            sendPort = AllSettingData[26];
+                            FromMail = AllSettingData[8].Split(',');
+                            MailServer = AllSettingData[9].Split(',');
+                            ToMail = AllSettingData[10].Split(',');
+                            SMSGateway = AllSettingData[24].Split(',');
+                            SMSAccount = AllSettingData[25].Split(',');
+                            PhoneNum = AllSettingData[26];
                             //OverLoadValue
                             noiseCheckData = System.Convert.ToInt16(C1.Substring(19, 3));
                             // As on the local path, the overload event is booked and alerts are
@@ -2072,24 +2072,24 @@ namespace UPSConsoleApplication
                                     MachineName = "Machine1";
                                     MachineData0.AddEventToBank(MachineName, 8);
                                     if (EventTrig == 0) EventTrig = 10;
-                                    barr6 = AllSettingData[20].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[20].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        SendMail(barr1, barr2, barr3, barr6[1]);
+                                        SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                     }
-                                    barr7 = AllSettingData[36].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[36].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
                                 }
@@ -2124,10 +2124,10 @@ namespace UPSConsoleApplication
                                 if (EventString1[0] == 0x31) //inPutFault
                                 {/// power off ////
                                     ShutdownTime = "";
-                                    barr8 = AllSettingData[6].Split(',');
-                                    if (barr8[1] == "T" && acpiSwitch == false && inPFTimer == false)
+                                    OSShutdownSetting = AllSettingData[6].Split(',');
+                                    if (OSShutdownSetting[1] == "T" && acpiSwitch == false && inPFTimer == false)
                                     {
-                                        checkValue = barr8[2];
+                                        checkValue = OSShutdownSetting[2];
 
                                         if (checkValue != "0")
                                         {
@@ -2147,34 +2147,34 @@ namespace UPSConsoleApplication
                                         }
                                     }
                                     EventPowerOff = true;
-                                    barr6 = AllSettingData[16].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[16].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        SendMail(barr1, barr2, barr3, barr6[1]);
+                                        SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                     }
-                                    barr7 = AllSettingData[32].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[32].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
                                 }
                                 if (EventString1[1] == 0x31) //BatLow
                                 {/// Battery Low 
                                     ShutdownTime = "";
-                                    barr8 = AllSettingData[6].Split(',');
-                                    if (barr8[3] == "T" && acpiSwitch == false && inBatLTimer == false)
+                                    OSShutdownSetting = AllSettingData[6].Split(',');
+                                    if (OSShutdownSetting[3] == "T" && acpiSwitch == false && inBatLTimer == false)
                                     {
-                                        checkValue = barr8[4];
+                                        checkValue = OSShutdownSetting[4];
 
                                         if (checkValue != "0")
                                         {
@@ -2198,34 +2198,34 @@ namespace UPSConsoleApplication
                                             Thread.Sleep(1000);
                                         }
                                     }
-                                    barr6 = AllSettingData[17].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[17].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        SendMail(barr1, barr2, barr3, barr6[1]);
+                                        SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                     }
-                                    barr7 = AllSettingData[33].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[33].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
                                 }
                                 if (inSingleCapCountTimer == false && countCap() == true)
                                 {
-                                    barr13 = AllSettingData[59].Split(',');
-                                    if (barr13[1] == "T" && acpiSwitch == false)
+                                    OSShutBatLowCap = AllSettingData[59].Split(',');
+                                    if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                     {
                                         //Cap Low Timer On
-                                        if (barr13[1] == "T" && acpiSwitch == false)
+                                        if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                         {
                                             SingleBatteryCapLowCountTimer.Enabled = true;
                                             SingleBatteryCapLowCountTimer.Interval = 100;
@@ -2234,48 +2234,48 @@ namespace UPSConsoleApplication
                                 }
                                 if (EventString1[3] == 0x31)
                                 {/// Event 4
-                                    barr6 = AllSettingData[21].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[21].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        SendMail(barr1, barr2, barr3, barr6[1]);
+                                        SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                     }
-                                    barr7 = AllSettingData[37].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[37].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
 
                                 }
                                 if (EventString1[5] == 0x31)
                                 {/// Event 6
-                                    barr6 = AllSettingData[22].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[22].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        SendMail(barr1, barr2, barr3, barr6[1]);
+                                        SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                     }
-                                    barr7 = AllSettingData[38].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[38].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
                                 }
@@ -2303,24 +2303,24 @@ namespace UPSConsoleApplication
                                         Socket.ServerSendCommand("ShutdownPF Stop");
                                         Thread.Sleep(1000);
                                     }
-                                    barr6 = AllSettingData[18].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[18].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        SendMail(barr1, barr2, barr3, barr6[1]);
+                                        SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                     }
-                                    barr7 = AllSettingData[34].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[34].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
                                     MachineData0.AddEventToBank(MachineName, 9);
@@ -2345,42 +2345,42 @@ namespace UPSConsoleApplication
                                     SingleBatteryCapLowCountTimer.Enabled = false;
 
                                     OSShutdownBatteryCapLowTimer.Enabled = false;
-                                    barr13 = AllSettingData[59].Split(',');
-                                    barr10 = AllSettingData[56].Split(',');
+                                    OSShutBatLowCap = AllSettingData[59].Split(',');
+                                    UPSShutdownSetting = AllSettingData[56].Split(',');
                                     Socket.ServerSendCommand("ShutdownBatCL Stop");
                                     Thread.Sleep(1000);
                                 }
 
                                 if (EventString1[0] == 0x30 && EventString2[0] == 0x31)
                                 {/// Event 1==0, Event 2==1
-                                    barr6 = AllSettingData[16].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[16].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        SendMail(barr1, barr2, barr3, barr6[1]);
+                                        SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                     }
-                                    barr7 = AllSettingData[32].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[32].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
                                     MachineData0.AddEventToBank(MachineName, 1);
                                     if (EventTrig == 0) EventTrig = 10;
 
                                     ShutdownTime = "";
-                                    barr8 = AllSettingData[6].Split(',');
-                                    if (barr8[1] == "T" && acpiSwitch == false && inPFTimer == false)
+                                    OSShutdownSetting = AllSettingData[6].Split(',');
+                                    if (OSShutdownSetting[1] == "T" && acpiSwitch == false && inPFTimer == false)
                                     {
-                                        checkValue = barr8[2];
+                                        checkValue = OSShutdownSetting[2];
 
                                         if (checkValue != "0")
                                         {
@@ -2401,32 +2401,32 @@ namespace UPSConsoleApplication
                                 }
                                 if (EventString1[1] == 0x30 && EventString2[1] == 0x31) //BatLow
                                 {/// Battery Low 
-                                    barr6 = AllSettingData[17].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[17].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        SendMail(barr1, barr2, barr3, barr6[1]);
+                                        SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                     }
-                                    barr7 = AllSettingData[33].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[33].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
 
                                     ShutdownTime = "";
-                                    barr8 = AllSettingData[6].Split(',');
-                                    if (barr8[3] == "T" && acpiSwitch == false && inBatLTimer == false)
+                                    OSShutdownSetting = AllSettingData[6].Split(',');
+                                    if (OSShutdownSetting[3] == "T" && acpiSwitch == false && inBatLTimer == false)
                                     {
-                                        checkValue = barr8[4];
+                                        checkValue = OSShutdownSetting[4];
 
                                         if (checkValue != "0")
                                         {
@@ -2456,11 +2456,11 @@ namespace UPSConsoleApplication
                                 }
                                 if (inSingleCapCountTimer == false && countCap() == true)
                                 {
-                                    barr13 = AllSettingData[59].Split(',');
-                                    if (barr13[1] == "T" && acpiSwitch == false)
+                                    OSShutBatLowCap = AllSettingData[59].Split(',');
+                                    if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                     {
                                         //Cap Low Timer On
-                                        if (barr13[1] == "T" && acpiSwitch == false)
+                                        if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                         {
                                             SingleBatteryCapLowCountTimer.Enabled = true;
                                             SingleBatteryCapLowCountTimer.Interval = 100;
@@ -2469,24 +2469,24 @@ namespace UPSConsoleApplication
                                 }
                                 if (EventString1[3] == 0x30 && EventString2[3] == 0x31) //Replace Battery
                                 {/// Event 4
-                                    barr6 = AllSettingData[21].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[21].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        SendMail(barr1, barr2, barr3, barr6[1]);
+                                        SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                     }
-                                    barr7 = AllSettingData[37].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[37].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
                                     MachineData0.AddEventToBank(MachineName, 4);
@@ -2495,24 +2495,24 @@ namespace UPSConsoleApplication
                                 }
                                 if (EventString1[5] == 0x30 && EventString2[5] == 0x31) //Overload
                                 {/// Event 6
-                                    barr6 = AllSettingData[22].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[22].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        SendMail(barr1, barr2, barr3, barr6[1]);
+                                        SendMail(FromMail, MailServer, ToMail, MailOption[1]);
                                     }
-                                    barr7 = AllSettingData[38].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[38].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
                                     MachineData0.AddEventToBank(MachineName, 6);
@@ -2528,12 +2528,12 @@ namespace UPSConsoleApplication
                         NowData1 = new byte[8];
                         NowData2 = new byte[8];
                         NowMachineName = "";
-                        barr1 = AllSettingData[8].Split(',');
-                        barr2 = AllSettingData[9].Split(',');
-                        barr3 = AllSettingData[10].Split(',');
-                        barr4 = AllSettingData[24].Split(',');
-                        barr5 = AllSettingData[25].Split(',');
-                        sendPort = AllSettingData[26];
+                        FromMail = AllSettingData[8].Split(',');
+                        MailServer = AllSettingData[9].Split(',');
+                        ToMail = AllSettingData[10].Split(',');
+                        SMSGateway = AllSettingData[24].Split(',');
+                        SMSAccount = AllSettingData[25].Split(',');
+                        PhoneNum = AllSettingData[26];
 
                         // A machine's flag buffer is filled from the first line that carries its
                         // tag. Until then every flag already at '1' is reported as an event.
@@ -2576,25 +2576,25 @@ namespace UPSConsoleApplication
                                 if (EventOverLoad == false)
                                 {
                                     EventOverLoad = true;
-                                    barr6 = AllSettingData[20].Split(',');
-                                    if (barr6[0] == "True")
+                                    MailOption = AllSettingData[20].Split(',');
+                                    if (MailOption[0] == "True")
                                     {
                                         //Send Email
-                                        email = NowMachineName + " " + barr6[1];
-                                        SendMail(barr1, barr2, barr3, email);
+                                        email = NowMachineName + " " + MailOption[1];
+                                        SendMail(FromMail, MailServer, ToMail, email);
                                     }
-                                    barr7 = AllSettingData[36].Split(',');
-                                    if (barr7[0] == "True")
+                                    SMSOption = AllSettingData[36].Split(',');
+                                    if (SMSOption[0] == "True")
                                     {
-                                        smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                        if (barr4[0].Equals("http://www.clickatell.com/"))
+                                        smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                        if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                         {
                                             //Send Sms Clickatell
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                         }
                                         else
                                         {
-                                            SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                            SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                         }
                                     }
                                     MachineData0.AddEventToBank(MachineName, 8);
@@ -2622,10 +2622,10 @@ namespace UPSConsoleApplication
                             if (NowData1[0] == 0x31) //inPutFault
                             {/// power off ////
                                 ShutdownTime = "";
-                                barr8 = AllSettingData[6].Split(',');
-                                if (barr8[1] == "T" && acpiSwitch == false && inPFTimer == false)
+                                OSShutdownSetting = AllSettingData[6].Split(',');
+                                if (OSShutdownSetting[1] == "T" && acpiSwitch == false && inPFTimer == false)
                                 {
-                                    checkValue = barr8[2];
+                                    checkValue = OSShutdownSetting[2];
 
                                     if (checkValue != "0")
                                     {
@@ -2644,35 +2644,35 @@ namespace UPSConsoleApplication
                                     }
                                 }
                                 EventPowerOff = true;
-                                barr6 = AllSettingData[16].Split(',');
-                                if (barr6[0] == "True")
+                                MailOption = AllSettingData[16].Split(',');
+                                if (MailOption[0] == "True")
                                 {
                                     //Send Email
-                                    email = NowMachineName + " " + barr6[1];
-                                    SendMail(barr1, barr2, barr3, email);
+                                    email = NowMachineName + " " + MailOption[1];
+                                    SendMail(FromMail, MailServer, ToMail, email);
                                 }
-                                barr7 = AllSettingData[32].Split(',');
-                                if (barr7[0] == "True")
+                                SMSOption = AllSettingData[32].Split(',');
+                                if (SMSOption[0] == "True")
                                 {
-                                    smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                    if (barr4[0].Equals("http://www.clickatell.com/"))
+                                    smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                    if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                     {
                                         //Send Sms Clickatell
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                     }
                                     else
                                     {
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                     }
                                 }
                             }
                             if (NowData1[1] == 0x31) //BatLow
                             {/// Battery Low 
                                 ShutdownTime = "";
-                                barr8 = AllSettingData[6].Split(',');
-                                if (barr8[3] == "T" && acpiSwitch == false && inBatLTimer == false)
+                                OSShutdownSetting = AllSettingData[6].Split(',');
+                                if (OSShutdownSetting[3] == "T" && acpiSwitch == false && inBatLTimer == false)
                                 {
-                                    checkValue = barr8[4];
+                                    checkValue = OSShutdownSetting[4];
 
                                     if (checkValue != "0")
                                     {
@@ -2696,35 +2696,35 @@ namespace UPSConsoleApplication
                                         Thread.Sleep(1000);
                                     }
                                 }
-                                barr6 = AllSettingData[17].Split(',');
-                                if (barr6[0] == "True")
+                                MailOption = AllSettingData[17].Split(',');
+                                if (MailOption[0] == "True")
                                 {
                                     //Send Email
-                                    email = NowMachineName + " " + barr6[1];
-                                    SendMail(barr1, barr2, barr3, email);
+                                    email = NowMachineName + " " + MailOption[1];
+                                    SendMail(FromMail, MailServer, ToMail, email);
                                 }
-                                barr7 = AllSettingData[33].Split(',');
-                                if (barr7[0] == "True")
+                                SMSOption = AllSettingData[33].Split(',');
+                                if (SMSOption[0] == "True")
                                 {
-                                    smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                    if (barr4[0].Equals("http://www.clickatell.com/"))
+                                    smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                    if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                     {
                                         //Send Sms Clickatell
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                     }
                                     else
                                     {
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                     }
                                 }
                             }
                             if (inMultiCapCountTimer == false && countCap() == true)
                             {
-                                barr13 = AllSettingData[59].Split(',');
-                                if (barr13[1] == "T" && acpiSwitch == false)
+                                OSShutBatLowCap = AllSettingData[59].Split(',');
+                                if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                 {
                                     //Cap Low Timer On
-                                    if (barr13[1] == "T" && acpiSwitch == false)
+                                    if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                     {
                                         MultiBatteryCapLowCountTimer.Enabled = true;
                                         MultiBatteryCapLowCountTimer.Interval = 100;
@@ -2733,49 +2733,49 @@ namespace UPSConsoleApplication
                             }
                             if (NowData1[3] == 0x31)
                             {/// Event 4
-                                barr6 = AllSettingData[21].Split(',');
-                                if (barr6[0] == "True")
+                                MailOption = AllSettingData[21].Split(',');
+                                if (MailOption[0] == "True")
                                 {
                                     //Send Email
-                                    email = NowMachineName + " " + barr6[1];
-                                    SendMail(barr1, barr2, barr3, email);
+                                    email = NowMachineName + " " + MailOption[1];
+                                    SendMail(FromMail, MailServer, ToMail, email);
                                 }
-                                barr7 = AllSettingData[37].Split(',');
-                                if (barr7[0] == "True")
+                                SMSOption = AllSettingData[37].Split(',');
+                                if (SMSOption[0] == "True")
                                 {
-                                    smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                    if (barr4[0].Equals("http://www.clickatell.com/"))
+                                    smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                    if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                     {
                                         //Send Sms Clickatell
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                     }
                                     else
                                     {
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                     }
                                 }
                             }
                             if (NowData1[5] == 0x31)
                             {/// Event 6
-                                barr6 = AllSettingData[22].Split(',');
-                                if (barr6[0] == "True")
+                                MailOption = AllSettingData[22].Split(',');
+                                if (MailOption[0] == "True")
                                 {
                                     //Send Email
-                                    email = NowMachineName + " " + barr6[1];
-                                    SendMail(barr1, barr2, barr3, email);
+                                    email = NowMachineName + " " + MailOption[1];
+                                    SendMail(FromMail, MailServer, ToMail, email);
                                 }
-                                barr7 = AllSettingData[38].Split(',');
-                                if (barr7[0] == "True")
+                                SMSOption = AllSettingData[38].Split(',');
+                                if (SMSOption[0] == "True")
                                 {
-                                    smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                    if (barr4[0].Equals("http://www.clickatell.com/"))
+                                    smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                    if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                     {
                                         //Send Sms Clickatell
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                     }
                                     else
                                     {
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                     }
                                 }
                             }
@@ -2825,25 +2825,25 @@ namespace UPSConsoleApplication
                                     Socket.ServerSendCommand("ShutdownPF Stop");
                                     Thread.Sleep(1000);
                                 }
-                                barr6 = AllSettingData[18].Split(',');
-                                if (barr6[0] == "True")
+                                MailOption = AllSettingData[18].Split(',');
+                                if (MailOption[0] == "True")
                                 {
                                     //Send Email
-                                    email = NowMachineName + " " + barr6[1];
-                                    SendMail(barr1, barr2, barr3, email);
+                                    email = NowMachineName + " " + MailOption[1];
+                                    SendMail(FromMail, MailServer, ToMail, email);
                                 }
-                                barr7 = AllSettingData[34].Split(',');
-                                if (barr7[0] == "True")
+                                SMSOption = AllSettingData[34].Split(',');
+                                if (SMSOption[0] == "True")
                                 {
-                                    smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                    if (barr4[0].Equals("http://www.clickatell.com/"))
+                                    smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                    if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                     {
                                         //Send Sms Clickatell
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                     }
                                     else
                                     {
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                     }
                                 }
                                 MachineData0.AddEventToBank(MachineName, 9);
@@ -2868,39 +2868,39 @@ namespace UPSConsoleApplication
                                 inMultiCapCountTimer = false;
                                 MultiBatteryCapLowCountTimer.Enabled = false;
                                 OSShutdownBatteryCapLowTimer.Enabled = false;
-                                barr13 = AllSettingData[59].Split(',');
-                                barr10 = AllSettingData[56].Split(',');
+                                OSShutBatLowCap = AllSettingData[59].Split(',');
+                                UPSShutdownSetting = AllSettingData[56].Split(',');
                                 Socket.ServerSendCommand("ShutdownBatCL Stop");
                                 Thread.Sleep(1000);
                             }
                             if (NowData1[0] == 0x30 && NowData2[0] == 0x31)
                             {/// Event 1==0, Event 2==1
-                                barr6 = AllSettingData[16].Split(',');
-                                if (barr6[0] == "True")
+                                MailOption = AllSettingData[16].Split(',');
+                                if (MailOption[0] == "True")
                                 {
                                     //Send Email
-                                    email = NowMachineName + " " + barr6[1];
-                                    SendMail(barr1, barr2, barr3, email);
+                                    email = NowMachineName + " " + MailOption[1];
+                                    SendMail(FromMail, MailServer, ToMail, email);
                                 }
-                                barr7 = AllSettingData[32].Split(',');
-                                if (barr7[0] == "True")
+                                SMSOption = AllSettingData[32].Split(',');
+                                if (SMSOption[0] == "True")
                                 {
-                                    smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                    if (barr4[0].Equals("http://www.clickatell.com/"))
+                                    smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                    if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                     {
                                         //Send Sms Clickatell
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                     }
                                     else
                                     {
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                     }
                                 }
                                 ShutdownTime = "";
-                                barr8 = AllSettingData[6].Split(',');
-                                if (barr8[1] == "T" && acpiSwitch == false && inPFTimer == false)
+                                OSShutdownSetting = AllSettingData[6].Split(',');
+                                if (OSShutdownSetting[1] == "T" && acpiSwitch == false && inPFTimer == false)
                                 {
-                                    checkValue = barr8[2];
+                                    checkValue = OSShutdownSetting[2];
 
                                     if (checkValue != "0")
                                     {
@@ -2924,32 +2924,32 @@ namespace UPSConsoleApplication
                             if (NowData1[1] == 0x30 && NowData2[1] == 0x31) //Battery Low
                             {
                                 EventBatteryLow = true;
-                                barr6 = AllSettingData[17].Split(',');
-                                if (barr6[0] == "True")
+                                MailOption = AllSettingData[17].Split(',');
+                                if (MailOption[0] == "True")
                                 {
                                     //Send Email
-                                    email = NowMachineName + " " + barr6[1];
-                                    SendMail(barr1, barr2, barr3, email);
+                                    email = NowMachineName + " " + MailOption[1];
+                                    SendMail(FromMail, MailServer, ToMail, email);
                                 }
-                                barr7 = AllSettingData[33].Split(',');
-                                if (barr7[0] == "True")
+                                SMSOption = AllSettingData[33].Split(',');
+                                if (SMSOption[0] == "True")
                                 {
-                                    smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                    if (barr4[0].Equals("http://www.clickatell.com/"))
+                                    smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                    if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                     {
                                         //Send Sms Clickatell
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                     }
                                     else
                                     {
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                     }
                                 }
                                 ShutdownTime = "";
-                                barr8 = AllSettingData[6].Split(',');
-                                if (barr8[3] == "T" && acpiSwitch == false && inBatLTimer == false)
+                                OSShutdownSetting = AllSettingData[6].Split(',');
+                                if (OSShutdownSetting[3] == "T" && acpiSwitch == false && inBatLTimer == false)
                                 {
-                                    checkValue = barr8[4];
+                                    checkValue = OSShutdownSetting[4];
 
                                     if (checkValue != "0")
                                     {
@@ -2978,11 +2978,11 @@ namespace UPSConsoleApplication
                             }
                             if (inMultiCapCountTimer == false && countCap() == true)
                             {
-                                barr13 = AllSettingData[59].Split(',');
-                                if (barr13[1] == "T" && acpiSwitch == false)
+                                OSShutBatLowCap = AllSettingData[59].Split(',');
+                                if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                 {
                                     //Cap Low Timer On
-                                    if (barr13[1] == "T" && acpiSwitch == false)
+                                    if (OSShutBatLowCap[1] == "T" && acpiSwitch == false)
                                     {
                                         MultiBatteryCapLowCountTimer.Enabled = true;
                                         MultiBatteryCapLowCountTimer.Interval = 100;
@@ -2991,25 +2991,25 @@ namespace UPSConsoleApplication
                             }
                             if (NowData1[3] == 0x30 && NowData2[3] == 0x31) //Replace Battery
                             {/// Event 4
-                                barr6 = AllSettingData[21].Split(',');
-                                if (barr6[0] == "True")
+                                MailOption = AllSettingData[21].Split(',');
+                                if (MailOption[0] == "True")
                                 {
                                     //Send Email
-                                    email = NowMachineName + " " + barr6[1];
-                                    SendMail(barr1, barr2, barr3, email);
+                                    email = NowMachineName + " " + MailOption[1];
+                                    SendMail(FromMail, MailServer, ToMail, email);
                                 }
-                                barr7 = AllSettingData[37].Split(',');
-                                if (barr7[0] == "True")
+                                SMSOption = AllSettingData[37].Split(',');
+                                if (SMSOption[0] == "True")
                                 {
-                                    smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                    if (barr4[0].Equals("http://www.clickatell.com/"))
+                                    smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                    if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                     {
                                         //Send Sms Clickatell
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                     }
                                     else
                                     {
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                     }
                                 }
                                 MachineData0.AddEventToBank(MachineName, 4);
@@ -3017,25 +3017,25 @@ namespace UPSConsoleApplication
                             }
                             if (NowData1[5] == 0x30 && NowData2[5] == 0x31) //Overload
                             {/// Event 6
-                                barr6 = AllSettingData[22].Split(',');
-                                if (barr6[0] == "True")
+                                MailOption = AllSettingData[22].Split(',');
+                                if (MailOption[0] == "True")
                                 {
                                     //Send Email
-                                    email = NowMachineName + " " + barr6[1];
-                                    SendMail(barr1, barr2, barr3, email);
+                                    email = NowMachineName + " " + MailOption[1];
+                                    SendMail(FromMail, MailServer, ToMail, email);
                                 }
-                                barr7 = AllSettingData[38].Split(',');
-                                if (barr7[0] == "True")
+                                SMSOption = AllSettingData[38].Split(',');
+                                if (SMSOption[0] == "True")
                                 {
-                                    smsMSg = NowMachineName + "_" + barr7[1].Replace(" ", "_");
-                                    if (barr4[0].Equals("http://www.clickatell.com/"))
+                                    smsMSg = NowMachineName + "_" + SMSOption[1].Replace(" ", "_");
+                                    if (SMSGateway[0].Equals("http://www.clickatell.com/"))
                                     {
                                         //Send Sms Clickatell
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, barr4[1]);
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, SMSGateway[1]);
                                     }
                                     else
                                     {
-                                        SenSMS(barr4[0], barr5[0], barr5[1], smsMSg, sendPort, "");
+                                        SendSMS(SMSGateway[0], SMSAccount[0], SMSAccount[1], smsMSg, PhoneNum, "");
                                     }
                                 }
                                 MachineData0.AddEventToBank(MachineName, 6);
