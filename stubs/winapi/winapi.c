@@ -1,4 +1,4 @@
-/* Stand-in for the Windows API that shoutdown calls to power the computer off (kernel32,
+/* Stand-in for the Windows API that Shutdown calls to power the computer off (kernel32,
  * advapi32, user32): built as libkernel32.so, libadvapi32.so and libuser32.so, found through
  * LD_LIBRARY_PATH and JaltemexService.exe.config's dllmap. Each call is recorded in winapi.log in
  * the working directory, and nothing is shut down. */

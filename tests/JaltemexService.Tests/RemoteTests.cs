@@ -70,7 +70,7 @@ namespace JaltemexService.Tests
             Taken.Stop();
 
             object Main = Inside.NewMainThread(Checkout.Config("2", "UPS1,Q1,/dev/null-none,1,2400"));
-            Inside.Call(Main, "t1_Tick", null, EventArgs.Empty);
+            Inside.Call(Main, "PollTimer_Tick", null, EventArgs.Empty);
             Assert.False(RemoteServerOneTcpUser.RemoteServerRestart);
             RemoteServer Rebuilt = (RemoteServer)Inside.Get(Main, "NetSocketServer");
             try

@@ -84,7 +84,7 @@ namespace JaltemexService.Tests
                     DateTime.Now.AddDays(-3).ToString("yyyy-MM-dd 00:00:00") + "', 2), ('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', 3)");
             object Main = Inside.NewMainThread(Checkout.Config("1", "2", "2", "A,Q1,/dev/null-a,1,2400", "3", "B,Q1,/dev/null-a,2,2400", "40", "3"));
             Inside.Set(Main, "LastClearDBTime", DateTime.Now.AddDays(-1));
-            Inside.Call(Main, "t1_Tick", null, EventArgs.Empty);
+            Inside.Call(Main, "PollTimer_Tick", null, EventArgs.Empty);
             Assert.Equal("2,3", Loads(Folder, 0));
             Assert.Equal("2,3", Loads(Folder, 1));
             Assert.Equal("1,2,3", Loads(Folder, 2));

@@ -29,7 +29,7 @@ namespace UPSConsoleApplication.Net
             return new RemoteServerOneTcpUser(this, Client);
         }
 
-        /// <summary>The listener failed: t1_Tick builds a new server.</summary>
+        /// <summary>The listener failed: PollTimer_Tick builds a new server.</summary>
         protected override void ListenerFailed()
         {
             RemoteServerOneTcpUser.RemoteServerRestart = true;

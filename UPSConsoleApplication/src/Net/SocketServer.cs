@@ -31,13 +31,13 @@ namespace UPSConsoleApplication.Net
     }
 
     /// <summary>
-    /// One GUI client. Its last command stays in Getsb until MainThread takes it; ConnectCorrect
+    /// One GUI client. Its last command stays in GUIRequest until MainThread takes it; ConnectCorrect
     /// is true while a GUI client is connected.
     /// </summary>
     public class SocketServerOneTcpUser : TcpLink
     {
         private static int Connected = 0;
-        public static string Getsb;
+        public static string GUIRequest;
         private readonly SocketServer Server;
 
         public static bool ConnectCorrect
@@ -54,7 +54,7 @@ namespace UPSConsoleApplication.Net
 
         protected override void Received(byte[] Data)
         {
-            Getsb = Encoding.UTF8.GetString(Data).TrimEnd('\r');
+            GUIRequest = Encoding.UTF8.GetString(Data).TrimEnd('\r');
             Server.OnReceive(this, Data);
         }
 

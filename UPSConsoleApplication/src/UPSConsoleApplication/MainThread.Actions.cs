@@ -284,7 +284,7 @@ namespace UPSConsoleApplication
 
         private void UPSShutdownSingleTimer_Tick(Object sender, System.EventArgs e)
         {
-            if (Net.SocketServerOneTcpUser.Getsb == "ShutdownFormClose")
+            if (Net.SocketServerOneTcpUser.GUIRequest == "ShutdownFormClose")
             {
                 if (inUPSSingleTimer != true)
                 {
@@ -304,7 +304,7 @@ namespace UPSConsoleApplication
 
         private void UPSShutdownMultiTimer_Tick(Object sender, System.EventArgs e)
         {
-            if (Net.SocketServerOneTcpUser.Getsb == "ShutdownFormClose")
+            if (Net.SocketServerOneTcpUser.GUIRequest == "ShutdownFormClose")
             {
                 if (inUPSMultiTimer != true)
                 {
@@ -433,8 +433,8 @@ namespace UPSConsoleApplication
         private void OSShutdownPowerOffTimer_Tick(Object sender, System.EventArgs e)
         {
             OSShutdownPowerOffTimer.Enabled = false;
-            shoutdown shutdown = new shoutdown();
-            shutdown.DoExitWin(4);
+            Shutdown shutdown = new Shutdown();
+            shutdown.DoExitWin(Shutdown.EWX_FORCE);
         }
 
         //-----------UPS shutdown--------------
@@ -490,7 +490,7 @@ namespace UPSConsoleApplication
             CommandQueue.Enqueue(Command);
         }
 
-        private void ReaseShutdown()
+        private void ReleaseShutdown()
         {
             if (CommandQueue.Count != 0)
             {
@@ -530,8 +530,8 @@ namespace UPSConsoleApplication
             {
                 if ((Convert.ToInt32(AllSettingData[48])) != 1)
                 {
-                    shoutdown shutdown = new shoutdown();
-                    shutdown.DoExitWin(1);    //shutdown
+                    Shutdown shutdown = new Shutdown();
+                    shutdown.DoExitWin(Shutdown.EWX_SHUTDOWN);    //shutdown
                 }
             } 
            
@@ -656,7 +656,7 @@ namespace UPSConsoleApplication
                                 if (ScheduleArray[i, 3][0] == '3')
                                 {
                                     TargetCap = Convert.ToInt16(ScheduleArray[i, 8]);
-                                    TestCancerChecker = true;
+                                    TestCancelChecker = true;
                                 }
                             }
                             else
@@ -690,7 +690,7 @@ namespace UPSConsoleApplication
                                     if (ScheduleArray[i, 3][0] == '3')
                                     {
                                         TargetCap = Convert.ToInt16(ScheduleArray[i, 8]);
-                                        TestCancerChecker = true;
+                                        TestCancelChecker = true;
                                     }
                                 }
                             }
@@ -712,7 +712,7 @@ namespace UPSConsoleApplication
                                 if (ScheduleArray[i, 3][0] == '3')
                                 {
                                     TargetCap = Convert.ToInt16(ScheduleArray[i, 8]);
-                                    TestCancerChecker = true;
+                                    TestCancelChecker = true;
                                 }
                             }
                             else
@@ -747,7 +747,7 @@ namespace UPSConsoleApplication
                                     if (ScheduleArray[i, 3][0] == '3')
                                     {
                                         TargetCap = Convert.ToInt16(ScheduleArray[i, 8]);
-                                        TestCancerChecker = true;
+                                        TestCancelChecker = true;
                                     }
                                 }
                             }
@@ -773,7 +773,7 @@ namespace UPSConsoleApplication
                                     if (ScheduleArray[i, 3][0] == '3')
                                     {
                                         TargetCap = Convert.ToInt16(ScheduleArray[i, 8]);
-                                        TestCancerChecker = true;
+                                        TestCancelChecker = true;
                                     }
                                 }
                                 else
@@ -808,7 +808,7 @@ namespace UPSConsoleApplication
                                         if (ScheduleArray[i, 3][0] == '3')
                                         {
                                             TargetCap = Convert.ToInt16(ScheduleArray[i, 8]);
-                                            TestCancerChecker = true;
+                                            TestCancelChecker = true;
                                         }
                                     }
                                 }
@@ -847,7 +847,7 @@ namespace UPSConsoleApplication
                                     if (ScheduleArray[i, 3][0] == '3')
                                     {
                                         TargetCap = Convert.ToInt16(ScheduleArray[i, 8]);
-                                        TestCancerChecker = true;
+                                        TestCancelChecker = true;
                                     }
                                 }
                                 else
@@ -882,7 +882,7 @@ namespace UPSConsoleApplication
                                         if (ScheduleArray[i, 3][0] == '3')
                                         {
                                             TargetCap = Convert.ToInt16(ScheduleArray[i, 8]);
-                                            TestCancerChecker = true;
+                                            TestCancelChecker = true;
                                         }
                                     }
                                 }
@@ -929,18 +929,18 @@ namespace UPSConsoleApplication
                 if (ConfigData[MachineIndex - 1, 2] == "USB")
                 {
                     ConnOBJ.DisConnect();
-                    ConnectOBJ.USBCLASS UC = new ConnectOBJ.USBCLASS(0, 1);
-                    UC.DisConnectEventHappen += new ConnectOBJ.DisConnectEvent(DisConnect);
-                    UC.ConnectEventHappen += new ConnectOBJ.ConnectEvent(HaveConnect);
-                    ConnOBJ = UC;
+                    ConnectOBJ.USBCLASS Device = new ConnectOBJ.USBCLASS(0, 1);
+                    Device.DisConnectEventHappen += new ConnectOBJ.DisConnectEvent(DisConnect);
+                    Device.ConnectEventHappen += new ConnectOBJ.ConnectEvent(HaveConnect);
+                    ConnOBJ = Device;
                 }
                 else
                 {
                     ConnOBJ.DisConnect();
-                    ConnectOBJ.RS232 R = new ConnectOBJ.RS232(ConfigData[MachineIndex - 1, 2], Convert.ToInt32(ConfigData[MachineIndex - 1, 4]));
-                    R.DisConnectEventHappen += new ConnectOBJ.DisConnectEvent(DisConnect);
-                    R.ConnectEventHappen += new ConnectOBJ.ConnectEvent(HaveConnect);
-                    ConnOBJ = R;
+                    ConnectOBJ.RS232 Device = new ConnectOBJ.RS232(ConfigData[MachineIndex - 1, 2], Convert.ToInt32(ConfigData[MachineIndex - 1, 4]));
+                    Device.DisConnectEventHappen += new ConnectOBJ.DisConnectEvent(DisConnect);
+                    Device.ConnectEventHappen += new ConnectOBJ.ConnectEvent(HaveConnect);
+                    ConnOBJ = Device;
                 }
                 NetSocketServer.RemoteReceiveDataEvent += new RemoteReceiveDataDelagte(NetSocketServer_RemoteReceiveDataEvent);
                 NetSocketServer.StartService();

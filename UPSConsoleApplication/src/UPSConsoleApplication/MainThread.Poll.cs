@@ -11,31 +11,31 @@ namespace UPSConsoleApplication
 {
     internal partial class MainThread
     {
-        void t1_Tick(object sender, EventArgs s)
+        void PollTimer_Tick(object sender, EventArgs s)
         {
             // The timer is switched off for the whole tick because a tick can block for seconds
             // (sleeps, mail and SMS sends). It is switched back on in the finally at the end, also
             // when the tick throws, so ticks never overlap and polling never stops.
-            t1.Enabled = false;
+            PollTimer.Enabled = false;
             try
             {
 
-            ReaseShutdown();
+            ReleaseShutdown();
 
             // The settings-change check runs before polling so the new settings are in force for
             // this tick. The stage goes back to TestCon so the connection is re-tested with them.
-            if (Net.SocketServerOneTcpUser.Getsb == "General Setting Change")
+            if (Net.SocketServerOneTcpUser.GUIRequest == "General Setting Change")
             {
-                Net.SocketServerOneTcpUser.Getsb = null;
+                Net.SocketServerOneTcpUser.GUIRequest = null;
                 changeSetting();
                 stage = StageName.TestCon;
             }
             // SMS and e-mail changes only reload the settings. The connection and the poll stage
             // are kept.
-            if (Net.SocketServerOneTcpUser.Getsb == "SMS Setting Change" || Net.SocketServerOneTcpUser.Getsb == "Email Setting Change")
+            if (Net.SocketServerOneTcpUser.GUIRequest == "SMS Setting Change" || Net.SocketServerOneTcpUser.GUIRequest == "Email Setting Change")
             {
                 ReadSetting();
-                Net.SocketServerOneTcpUser.Getsb = null;
+                Net.SocketServerOneTcpUser.GUIRequest = null;
             }
             // The remote server is stopped before a new one is built, so only one instance holds
             // the listener. The restart flag is cleared only after the new one has started.
@@ -52,7 +52,7 @@ namespace UPSConsoleApplication
             }
 
             TimeSpan TS;
-            bool purconnectSwitch;
+            bool singleUnit;
             byte[] IData = new byte[39];
             byte[] FData = new byte[22];
             byte[] TestData;
@@ -112,9 +112,9 @@ namespace UPSConsoleApplication
             // Slot 1 equal to "1" selects the single-protocol path. Any other value selects the
             // rotating Q1/Q2/I/F query cycle further down.
             if (AllSettingData[1] == "1")
-                purconnectSwitch = true;
+                singleUnit = true;
             else
-                purconnectSwitch = false;
+                singleUnit = false;
 
 
             // The loopback address means the supplies are polled from this machine. Any other
@@ -128,7 +128,7 @@ namespace UPSConsoleApplication
                         // ConfigData is indexed by MachineIndex - 1, so MachineIndex must stay in
                         // 1..4. Column 1 holds the protocol name; it is joined with column 3 to
                         // form the connection string.
-                        if (ConnOBJ.TestConnect(ConfigData[MachineIndex - 1, 1] + "," + ConfigData[MachineIndex - 1, 3], purconnectSwitch))
+                        if (ConnOBJ.TestConnect(ConfigData[MachineIndex - 1, 1] + "," + ConfigData[MachineIndex - 1, 3], singleUnit))
                         {
                             ConnectErrorCount = 0;
                             stage = StageName.SendByte;
@@ -156,26 +156,26 @@ namespace UPSConsoleApplication
                             // A pending request is consumed here, whatever its length; only a
                             // "TestSoft" one longer than eight characters is sent, and nothing
                             // else is sent this tick.
-                            if (Net.SocketServerOneTcpUser.Getsb != null && Net.SocketServerOneTcpUser.Getsb != "")
+                            if (Net.SocketServerOneTcpUser.GUIRequest != null && Net.SocketServerOneTcpUser.GUIRequest != "")
                             {
-                                if (Net.SocketServerOneTcpUser.Getsb.Length > 8)
+                                if (Net.SocketServerOneTcpUser.GUIRequest.Length > 8)
                                 {
-                                    if (Net.SocketServerOneTcpUser.Getsb.Substring(0, 8) == "TestSoft")
+                                    if (Net.SocketServerOneTcpUser.GUIRequest.Substring(0, 8) == "TestSoft")
                                     {
                                         // The command text starts at index 9, which skips the
                                         // eight-character "TestSoft" prefix and one separator. For
                                         // example, "TestSoft T01" yields "T01". The request is
                                         // cleared first, so one that cannot be built is not tried
                                         // again on every tick.
-                                        TestCommand = Net.SocketServerOneTcpUser.Getsb.Substring(9, Net.SocketServerOneTcpUser.Getsb.Length - 9);
-                                        Net.SocketServerOneTcpUser.Getsb = null;
+                                        TestCommand = Net.SocketServerOneTcpUser.GUIRequest.Substring(9, Net.SocketServerOneTcpUser.GUIRequest.Length - 9);
+                                        Net.SocketServerOneTcpUser.GUIRequest = null;
                                         MakeSendByte(ConfigData[MachineIndex - 1, 1], TestCommand);
                                         ConnOBJ.SetCommand(Q1SendComand, true);
                                     }
                                     else
                                         TestCommand = "";
                                 }
-                                Net.SocketServerOneTcpUser.Getsb = null;
+                                Net.SocketServerOneTcpUser.GUIRequest = null;
                             }
                             else
                             {
@@ -186,10 +186,10 @@ namespace UPSConsoleApplication
                                 {
                                     MakeSendByte(ConfigData[MachineIndex - 1, 1], ScheduleCommand);
                                     ConnOBJ.SetCommand(Q1SendComand, true);
-                                    // The cancel timer is armed only when TestCancerChecker is
+                                    // The cancel timer is armed only when TestCancelChecker is
                                     // set, that is, when the scheduled command needs a later
                                     // cancel.
-                                    if (TestCancerChecker)
+                                    if (TestCancelChecker)
                                     {
                                         TestCancelTimer.Enabled = true;
                                     }
@@ -211,7 +211,7 @@ namespace UPSConsoleApplication
                         {
                             // For JBUS the pending request text is passed straight through and may
                             // be null.
-                            MakeSendByte(ConfigData[MachineIndex - 1, 1], Net.SocketServerOneTcpUser.Getsb);
+                            MakeSendByte(ConfigData[MachineIndex - 1, 1], Net.SocketServerOneTcpUser.GUIRequest);
                             ConnOBJ.SetCommand(MyJBus.GetSendData, true);
                             stage = StageName.ReceiveByte;
                         }
@@ -222,7 +222,7 @@ namespace UPSConsoleApplication
                         var ReceiveData = ConnOBJ.GetReceive();
                         if (ConfigData[MachineIndex - 1, 1] == "Q1" && ReceiveData != null)
                         {
-                            if (purconnectSwitch)
+                            if (singleUnit)
                             {
                                 if (ReceiveData.Length == 47 && ReceiveData[0] == 0x28 &&
                                     ReceiveData[6] == 0x20 && ReceiveData[46] == 0x0D)
@@ -970,7 +970,7 @@ namespace UPSConsoleApplication
                                     {
                                         FData[i] = ReceiveData[i];
                                     }
-                                    String3 = FtoMuiltLan(System.Text.Encoding.ASCII.GetString(FData));
+                                    String3 = FtoMultiLan(System.Text.Encoding.ASCII.GetString(FData));
                                     Hub.getF(String3);
                                     if (MachineIndex == 1)
                                     {
@@ -1832,7 +1832,7 @@ namespace UPSConsoleApplication
                                     {
                                         FData[i] = ReceiveData[i];
                                     }
-                                    String3 = FtoMuiltLan(System.Text.Encoding.ASCII.GetString(FData));
+                                    String3 = FtoMultiLan(System.Text.Encoding.ASCII.GetString(FData));
                                     ti = MachineIndex;
                                     if (ti == 1)
                                     {
@@ -2042,7 +2042,7 @@ namespace UPSConsoleApplication
                     //Q1 send to machine
                     C1 = RS1.Substring(10, 46) + "\r";
                     String2 = RS1.Substring(3, 2);
-                    if (purconnectSwitch == true)
+                    if (singleUnit == true)
                     {
 
                         // In single-protocol mode only lines tagged "M1" drive events and
@@ -3126,7 +3126,7 @@ namespace UPSConsoleApplication
             {
                 // This is the only place the timer is re-armed. Every `break` inside the switch
                 // and every exception still come through here.
-                t1.Enabled = true;
+                PollTimer.Enabled = true;
             }
         }
     }

@@ -77,7 +77,7 @@ namespace UPSConsoleApplication
 		/// </summary>
 		private string Q1NoiseCheck(string Q1data)
 		{
-			string hex="";
+			string Reading="";
 			// A zero first value marks the buffer as unfilled, so that reply is taken as it
 			// stands. A real zero reading in field 0 also causes every later reply to be taken
 			// unchecked.
@@ -109,8 +109,8 @@ namespace UPSConsoleApplication
 				{
 					tmp=Q1dataBuffer[5].ToString("0.00");
 				}
-				hex=Q1dataBuffer[0].ToString("000.0")+" "+Q1dataBuffer[1].ToString("000.0")+" "+Q1dataBuffer[2].ToString("000.0")+" "+Q1dataBuffer[3].ToString("000")+" "+Q1dataBuffer[4].ToString("00.0")+" "+tmp+" "+Q1dataBuffer[6].ToString("00.0")+" "+Q1FlagBuffer[0]+Q1FlagBuffer[1]+Q1FlagBuffer[2]+Q1FlagBuffer[3]+Q1FlagBuffer[4]+Q1FlagBuffer[5]+Q1FlagBuffer[6]+Q1FlagBuffer[7];
-				return (char)0x28+hex+(char)0x0D;
+				Reading=Q1dataBuffer[0].ToString("000.0")+" "+Q1dataBuffer[1].ToString("000.0")+" "+Q1dataBuffer[2].ToString("000.0")+" "+Q1dataBuffer[3].ToString("000")+" "+Q1dataBuffer[4].ToString("00.0")+" "+tmp+" "+Q1dataBuffer[6].ToString("00.0")+" "+Q1FlagBuffer[0]+Q1FlagBuffer[1]+Q1FlagBuffer[2]+Q1FlagBuffer[3]+Q1FlagBuffer[4]+Q1FlagBuffer[5]+Q1FlagBuffer[6]+Q1FlagBuffer[7];
+				return (char)0x28+Reading+(char)0x0D;
 			}
 			else
 			{
@@ -180,9 +180,9 @@ namespace UPSConsoleApplication
 				{
 					tmp=Q1dataBuffer[5].ToString("0.00");
 				}
-				hex=Q1dataBuffer[0].ToString("000.0")+" "+Q1dataBuffer[1].ToString("000.0")+" "+Q1dataBuffer[2].ToString("000.0")+" "+Q1dataBuffer[3].ToString("000")+" "+Q1dataBuffer[4].ToString("00.0")+" "+tmp+" "+Q1dataBuffer[6].ToString("00.0")+" "+Q1FlagBuffer[0]+Q1FlagBuffer[1]+Q1FlagBuffer[2]+Q1FlagBuffer[3]+Q1FlagBuffer[4]+Q1FlagBuffer[5]+Q1FlagBuffer[6]+Q1FlagBuffer[7];
+				Reading=Q1dataBuffer[0].ToString("000.0")+" "+Q1dataBuffer[1].ToString("000.0")+" "+Q1dataBuffer[2].ToString("000.0")+" "+Q1dataBuffer[3].ToString("000")+" "+Q1dataBuffer[4].ToString("00.0")+" "+tmp+" "+Q1dataBuffer[6].ToString("00.0")+" "+Q1FlagBuffer[0]+Q1FlagBuffer[1]+Q1FlagBuffer[2]+Q1FlagBuffer[3]+Q1FlagBuffer[4]+Q1FlagBuffer[5]+Q1FlagBuffer[6]+Q1FlagBuffer[7];
 			}
-			return (char)0x28+hex+(char)0x0D;
+			return (char)0x28+Reading+(char)0x0D;
 		}
 		/// <summary>
 		/// Same smoothing as Q1NoiseCheck, kept separately for each unit. number counts from 1, so
@@ -191,7 +191,7 @@ namespace UPSConsoleApplication
 		/// </summary>
 		private string Q1MultiNoiseCheck(string Q1data,int number)
 		{
-			string hex="";
+			string Reading="";
 			if (Q1MultidataBuffer[number-1,0]==0)//第一次資料不檢查
 			{
 				Q1MultidataBuffer[number-1,0]=float.Parse(Q1data.Substring(1,5),new System.Globalization.CultureInfo("zh-TW").NumberFormat);
@@ -218,8 +218,8 @@ namespace UPSConsoleApplication
 				{
 					tmp=Q1MultidataBuffer[number-1,5].ToString("0.00");
 				}
-				hex=Q1MultidataBuffer[number-1,0].ToString("000.0")+" "+Q1MultidataBuffer[number-1,1].ToString("000.0")+" "+Q1MultidataBuffer[number-1,2].ToString("000.0")+" "+Q1MultidataBuffer[number-1,3].ToString("000")+" "+Q1MultidataBuffer[number-1,4].ToString("00.0")+" "+tmp+" "+Q1MultidataBuffer[number-1,6].ToString("00.0")+" "+Q1MultiFlagBuffer[number-1,0]+Q1MultiFlagBuffer[number-1,1]+Q1MultiFlagBuffer[number-1,2]+Q1MultiFlagBuffer[number-1,3]+Q1MultiFlagBuffer[number-1,4]+Q1MultiFlagBuffer[number-1,5]+Q1MultiFlagBuffer[number-1,6]+Q1MultiFlagBuffer[number-1,7];
-				return (char)0x28+hex+(char)0x0D;
+				Reading=Q1MultidataBuffer[number-1,0].ToString("000.0")+" "+Q1MultidataBuffer[number-1,1].ToString("000.0")+" "+Q1MultidataBuffer[number-1,2].ToString("000.0")+" "+Q1MultidataBuffer[number-1,3].ToString("000")+" "+Q1MultidataBuffer[number-1,4].ToString("00.0")+" "+tmp+" "+Q1MultidataBuffer[number-1,6].ToString("00.0")+" "+Q1MultiFlagBuffer[number-1,0]+Q1MultiFlagBuffer[number-1,1]+Q1MultiFlagBuffer[number-1,2]+Q1MultiFlagBuffer[number-1,3]+Q1MultiFlagBuffer[number-1,4]+Q1MultiFlagBuffer[number-1,5]+Q1MultiFlagBuffer[number-1,6]+Q1MultiFlagBuffer[number-1,7];
+				return (char)0x28+Reading+(char)0x0D;
 			}
 			else
 			{
@@ -282,15 +282,15 @@ namespace UPSConsoleApplication
 				{
 					tmp=Q1MultidataBuffer[number-1,5].ToString("0.00");
 				}
-				hex=Q1MultidataBuffer[number-1,0].ToString("000.0")+" "+Q1MultidataBuffer[number-1,1].ToString("000.0")+" "+Q1MultidataBuffer[number-1,2].ToString("000.0")+" "+Q1MultidataBuffer[number-1,3].ToString("000")+" "+Q1MultidataBuffer[number-1,4].ToString("00.0")+" "+tmp+" "+Q1MultidataBuffer[number-1,6].ToString("00.0")+" "+Q1MultiFlagBuffer[number-1,0]+Q1MultiFlagBuffer[number-1,1]+Q1MultiFlagBuffer[number-1,2]+Q1MultiFlagBuffer[number-1,3]+Q1MultiFlagBuffer[number-1,4]+Q1MultiFlagBuffer[number-1,5]+Q1MultiFlagBuffer[number-1,6]+Q1MultiFlagBuffer[number-1,7];
+				Reading=Q1MultidataBuffer[number-1,0].ToString("000.0")+" "+Q1MultidataBuffer[number-1,1].ToString("000.0")+" "+Q1MultidataBuffer[number-1,2].ToString("000.0")+" "+Q1MultidataBuffer[number-1,3].ToString("000")+" "+Q1MultidataBuffer[number-1,4].ToString("00.0")+" "+tmp+" "+Q1MultidataBuffer[number-1,6].ToString("00.0")+" "+Q1MultiFlagBuffer[number-1,0]+Q1MultiFlagBuffer[number-1,1]+Q1MultiFlagBuffer[number-1,2]+Q1MultiFlagBuffer[number-1,3]+Q1MultiFlagBuffer[number-1,4]+Q1MultiFlagBuffer[number-1,5]+Q1MultiFlagBuffer[number-1,6]+Q1MultiFlagBuffer[number-1,7];
 			}
-			return (char)0x28+hex+(char)0x0D;
+			return (char)0x28+Reading+(char)0x0D;
 		}
 		/// <summary>
 		/// Drops the first character, then reads four space-separated numbers. A double space or
 		/// fewer than four fields throws. The reply is rebuilt wrapped in '#' and CR.
 		/// </summary>
-		private string FtoMuiltLan(string Fdata)
+		private string FtoMultiLan(string Fdata)
 		{
 			Fdata=Fdata.Substring(1,Fdata.Length-1);
 			string[] Split=Fdata.Split(" ".ToCharArray());

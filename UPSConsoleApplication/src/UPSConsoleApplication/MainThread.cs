@@ -38,8 +38,8 @@ namespace UPSConsoleApplication
         }
         protected long LastAddBaseTime = 0;
         protected DateTime LastClearDBTime = DateTime.Now;
-        System.Timers.Timer t1 = new System.Timers.Timer();
-        System.Timers.Timer t2 = new System.Timers.Timer();
+        System.Timers.Timer PollTimer = new System.Timers.Timer();
+        System.Timers.Timer ScheduleTimer = new System.Timers.Timer();
         #endregion
 
         #region conn
@@ -163,7 +163,7 @@ namespace UPSConsoleApplication
 
         Queue<string> CommandQueue = new Queue<string>();
         Queue<string> shoutdownQueue = new Queue<string>();
-        bool TestCancerChecker = false;
+        bool TestCancelChecker = false;
         bool setLimit = false;
         int setCount = 0;
         string[] DeleteCheckList = new string[50000];
@@ -282,20 +282,20 @@ namespace UPSConsoleApplication
             // class works through the DeviceClass base regardless of link type.
             if (ConfigData[MachineIndex - 1, 2] == "USB")
             {
-                USBCLASS X1 = new USBCLASS(0, 1);
-                X1.DisConnectEventHappen += new DisConnectEvent(DisConnect);
-                X1.ConnectEventHappen += new ConnectEvent(HaveConnect);
-                ConnOBJ = X1;
+                USBCLASS Device = new USBCLASS(0, 1);
+                Device.DisConnectEventHappen += new DisConnectEvent(DisConnect);
+                Device.ConnectEventHappen += new ConnectEvent(HaveConnect);
+                ConnOBJ = Device;
             }
 
             else
             {
                 // The baud rate is read from column 4 of the same machine row; Convert.ToInt32
                 // throws if that entry is not a number, which stops the constructor.
-                RS232 X1 = new RS232(ConfigData[MachineIndex - 1, 2], System.Convert.ToInt32(ConfigData[MachineIndex - 1, 4]));
-                X1.DisConnectEventHappen += new DisConnectEvent(DisConnect);
-                X1.ConnectEventHappen += new ConnectEvent(HaveConnect);
-                ConnOBJ = X1;
+                RS232 Device = new RS232(ConfigData[MachineIndex - 1, 2], System.Convert.ToInt32(ConfigData[MachineIndex - 1, 4]));
+                Device.DisConnectEventHappen += new DisConnectEvent(DisConnect);
+                Device.ConnectEventHappen += new ConnectEvent(HaveConnect);
+                ConnOBJ = Device;
             }
         }
 
@@ -336,16 +336,16 @@ namespace UPSConsoleApplication
             }
             #endregion P2P Socket
              
-            #region t1, t2
-            // With AutoReset false, t1 fires once 600 ms after manage starts; any repeat depends
-            // on t1_Tick restarting it.
-            t1.Interval = 600;
-            t1.Elapsed += new ElapsedEventHandler(t1_Tick);
+            #region PollTimer, ScheduleTimer
+            // With AutoReset false, PollTimer fires once 600 ms after manage starts; any repeat depends
+            // on PollTimer_Tick restarting it.
+            PollTimer.Interval = 600;
+            PollTimer.Elapsed += new ElapsedEventHandler(PollTimer_Tick);
             // Setting Enabled before AutoReset works because the first tick is 600 ms away, long
             // after AutoReset is set.
-            t1.Enabled = true;
-            t1.AutoReset = false;
-            #endregion  t1, t2
+            PollTimer.Enabled = true;
+            PollTimer.AutoReset = false;
+            #endregion  PollTimer, ScheduleTimer
      
         }
 
@@ -365,8 +365,8 @@ namespace UPSConsoleApplication
         }
         #endregion 秨Socket
 
-        #region t2 for schedule
-        void t2_tick(object sender, EventArgs s)
+        #region ScheduleTimer
+        void ScheduleTimer_Tick(object sender, EventArgs s)
         {
         }
 
@@ -374,9 +374,9 @@ namespace UPSConsoleApplication
         /// The value is in milliseconds, as Timer.Interval expects, and must be greater than zero
         /// or the setter throws.
         /// </summary>
-        private void t2changefrequency(int frequency)
+        private void ScheduleTimerChangeFrequency(int frequency)
         {
-            t2.Interval = frequency;
+            ScheduleTimer.Interval = frequency;
         }
         #endregion 
     }

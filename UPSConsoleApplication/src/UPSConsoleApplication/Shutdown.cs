@@ -4,9 +4,9 @@ using System.Runtime.InteropServices;
 namespace UPSConsoleApplication
 {
 	/// <summary>
-	/// Summary description for shoutdown.
+	/// Summary description for Shutdown.
 	/// </summary>
-	internal class shoutdown
+	internal class Shutdown
 	{
 		/* constants used in TOKEN_ADJUST_PRIVILEGES struct */ 
 		internal const int SE_PRIVILEGE_ENABLED = 0x00000002; 
