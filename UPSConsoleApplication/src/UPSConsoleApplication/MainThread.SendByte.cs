@@ -612,8 +612,8 @@ namespace UPSConsoleApplication
                 case "JBUS":
                     // A JBUS frame is assembled as a list of ints: slave address, function code,
                     // two register bytes and two count bytes. MyJBus then appends the CRC.
-                    System.Collections.ArrayList Q1Com = new System.Collections.ArrayList();
-                    Q1Com.Clear();
+                    System.Collections.ArrayList JBusFrame = new System.Collections.ArrayList();
+                    JBusFrame.Clear();
 
                     if (AllSettingData[1] == "1")
                     {
@@ -628,64 +628,64 @@ namespace UPSConsoleApplication
                             // the next state. State 6 writes a single register and stays in state
                             // 6, so later calls repeat that write.
                             case 1:
-                                Q1Com.Add(SlaveAddress);                    //0x01 位址    
-                                Q1Com.Add((int)0x03);                       //0x03 功能  :多個參數讀取
-                                Q1Com.Add((int)0x10);
-                                Q1Com.Add((int)0x00);
-                                Q1Com.Add((int)0x00);
-                                Q1Com.Add((int)0x0C);
+                                JBusFrame.Add(SlaveAddress);                    //0x01 位址    
+                                JBusFrame.Add(0x03);                       //0x03 功能  :多個參數讀取
+                                JBusFrame.Add(0x10);
+                                JBusFrame.Add(0x00);
+                                JBusFrame.Add(0x00);
+                                JBusFrame.Add(0x0C);
                                 States1 = 2;
                                 break;
                             case 2:
-                                Q1Com.Add(SlaveAddress);                    //0x01 位址    
-                                Q1Com.Add((int)0x03);                       //0x03 功能  :多個參數讀取
-                                Q1Com.Add((int)0x10);
-                                Q1Com.Add((int)0x20);
-                                Q1Com.Add((int)0x00);
-                                Q1Com.Add((int)0x04);
+                                JBusFrame.Add(SlaveAddress);                    //0x01 位址    
+                                JBusFrame.Add(0x03);                       //0x03 功能  :多個參數讀取
+                                JBusFrame.Add(0x10);
+                                JBusFrame.Add(0x20);
+                                JBusFrame.Add(0x00);
+                                JBusFrame.Add(0x04);
                                 States1 = 3;
                                 break;
                             case 3:
-                                Q1Com.Add(SlaveAddress);                    //0x01 位址    
-                                Q1Com.Add((int)0x03);                       //0x03 功能  :多個參數讀取
-                                Q1Com.Add((int)0x10);
-                                Q1Com.Add((int)0x40);
-                                Q1Com.Add((int)0x00);
-                                Q1Com.Add((int)0x04);
+                                JBusFrame.Add(SlaveAddress);                    //0x01 位址    
+                                JBusFrame.Add(0x03);                       //0x03 功能  :多個參數讀取
+                                JBusFrame.Add(0x10);
+                                JBusFrame.Add(0x40);
+                                JBusFrame.Add(0x00);
+                                JBusFrame.Add(0x04);
                                 States1 = 4;
                                 break;
                             case 4:
-                                Q1Com.Add(SlaveAddress);                    //0x01 位址    
-                                Q1Com.Add((int)0x03);                       //0x03 功能  :多個參數讀取
-                                Q1Com.Add((int)0x10);
-                                Q1Com.Add((int)0x60);
-                                Q1Com.Add((int)0x00);
-                                Q1Com.Add((int)0x30);
+                                JBusFrame.Add(SlaveAddress);                    //0x01 位址    
+                                JBusFrame.Add(0x03);                       //0x03 功能  :多個參數讀取
+                                JBusFrame.Add(0x10);
+                                JBusFrame.Add(0x60);
+                                JBusFrame.Add(0x00);
+                                JBusFrame.Add(0x30);
                                 States1 = 5;
                                 break;
                             case 5:
-                                Q1Com.Add(SlaveAddress);                    //0x01 位址    
-                                Q1Com.Add((int)0x03);                       //0x03 功能  :多個參數讀取
-                                Q1Com.Add((int)0x10);
-                                Q1Com.Add((int)0xE0);
-                                Q1Com.Add((int)0x00);
-                                Q1Com.Add((int)0x20);
+                                JBusFrame.Add(SlaveAddress);                    //0x01 位址    
+                                JBusFrame.Add(0x03);                       //0x03 功能  :多個參數讀取
+                                JBusFrame.Add(0x10);
+                                JBusFrame.Add(0xE0);
+                                JBusFrame.Add(0x00);
+                                JBusFrame.Add(0x20);
                                 States1 = 6;
                                 break;
                             case 6:
-                                Q1Com.Add(SlaveAddress);                    //0x01 位址    
-                                Q1Com.Add((int)0x06);                       //0x06 功能  :單筆參數寫入
-                                Q1Com.Add((int)0x15);                       //0x15
-                                Q1Com.Add((int)0xB0);                       //0xB0
-                                Q1Com.Add((int)0x00);                       //0x00
-                                Q1Com.Add((int)0x01);                       //0x01
+                                JBusFrame.Add(SlaveAddress);                    //0x01 位址    
+                                JBusFrame.Add(0x06);                       //0x06 功能  :單筆參數寫入
+                                JBusFrame.Add(0x15);                       //0x15
+                                JBusFrame.Add(0xB0);                       //0xB0
+                                JBusFrame.Add(0x00);                       //0x00
+                                JBusFrame.Add(0x01);                       //0x01
                                 break;
                         }
 
                         // The CRC must be added before the list is turned into bytes, because
                         // ArrayToByte works on the complete list.
-                        MyJBus.AddCRC(ref Q1Com);
-                        MyJBus.ArrayToByte(Q1Com);
+                        MyJBus.AddCRC(ref JBusFrame);
+                        MyJBus.ArrayToByte(JBusFrame);
                         // The register low byte from the sent frame, times 2, is added to 0x1000.
                         // For example, state 2 sends 0x20, giving 0x1000 + 0x40 = 0x1040.
                         MemAddress = 0x1000 + MyJBus.GetSendData[3] * 2;
