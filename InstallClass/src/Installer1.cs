@@ -27,24 +27,24 @@ namespace InstallClass
         private void Installer1_BeforeUninstall(object sender, InstallEventArgs e)
         { 
             // Runs the removal steps in a fixed order: stop the tools, remove the service, delete
-            // the data file, remove the firewall rule, remove the startup entry. Each case sets k
+            // the data file, remove the firewall rule, remove the startup entry. Each case sets Step
             // to the next step, and case 3 ends the loop.
-            int k = 1;
-            bool bo = true;
-            while (bo)
+            int Step = 1;
+            bool Running = true;
+            while (Running)
             {
                 string path = "";
-                switch (k)
+                switch (Step)
                 {
                     case 1:
                         CloseUI();
                         // Gives the killed tools time to exit before the service is removed and
                         // the data file is deleted.
                         Thread.Sleep(5000);
-                        k = 2;
+                        Step = 2;
                         break;
                     case 2:            
-                        UnistService();
+                        UninstallService();
                         path = SearchPath();
                         // Retries the delete once a second, ten times at most, so a file held
                         // open or a folder that is not there does not hold uninstall up for good.
@@ -72,10 +72,10 @@ namespace InstallClass
                         processFw.StandardOutput.ReadToEnd();
                         processFw.Close();
                         RemoveReg();
-                        k = 3;
+                        Step = 3;
                         break;
                     case 3:
-                        bo = false; 
+                        Running = false; 
                         break;
                 }
             }
@@ -91,7 +91,7 @@ namespace InstallClass
             // For example, "D:\App\InstallClass.dll" becomes "D:\App".
             string installPath = str.Substring(0, str.LastIndexOf('\\'));
             // The Run value written here is read back at uninstall time to find the install
-            // folder. SearchPath and UnistService both depend on the "Jaltemex Power Guardian"
+            // folder. SearchPath and UninstallService both depend on the "Jaltemex Power Guardian"
             // value name.
             RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             key.SetValue("Jaltemex Power Guardian", installPath+@"\UserInterface.exe");
@@ -109,23 +109,23 @@ namespace InstallClass
                         // Only this branch, for 64-bit systems with OS version 6.0 or 5.2, reads
                         // the Wow6432Node copy of the Run key.
                         RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Run");
-                        String value86 = (string)rk.GetValue("Jaltemex Power Guardian");
-                        Int32 length = value86.LastIndexOf("\\");
-                        path = value86.Substring(0, length);
+                        String RunValue = (string)rk.GetValue("Jaltemex Power Guardian");
+                        Int32 length = RunValue.LastIndexOf("\\");
+                        path = RunValue.Substring(0, length);
                     }
                     else {
                         RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
-                        String value86 = (string)rk.GetValue("Jaltemex Power Guardian");
-                        Int32 length = value86.LastIndexOf("\\");
-                        path = value86.Substring(0, length);
+                        String RunValue = (string)rk.GetValue("Jaltemex Power Guardian");
+                        Int32 length = RunValue.LastIndexOf("\\");
+                        path = RunValue.Substring(0, length);
                     }
                 }
                 else
                 {
                     RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
-                    String value86 = (string)rk.GetValue("Jaltemex Power Guardian");
-                    Int32 length = value86.LastIndexOf("\\");
-                    path = value86.Substring(0, length);
+                    String RunValue = (string)rk.GetValue("Jaltemex Power Guardian");
+                    Int32 length = RunValue.LastIndexOf("\\");
+                    path = RunValue.Substring(0, length);
                 }
                 return path;
             }
@@ -140,18 +140,18 @@ namespace InstallClass
             {
                 // Only the first process with each name is closed. CloseMainWindow is followed
                 // straight away by Kill, so the process is not given time to close on its own.
-                Process[] OldPro = Process.GetProcessesByName("UserInterface");
-                if (OldPro.Length > 0)
+                Process[] Processes = Process.GetProcessesByName("UserInterface");
+                if (Processes.Length > 0)
                 {
-                    Process pro = OldPro[0];
+                    Process pro = Processes[0];
                     pro.CloseMainWindow();
                     pro.Kill();
                 }
                 else { }
-                OldPro = Process.GetProcessesByName("UPSSetTool");
-                if (OldPro.Length > 0)
+                Processes = Process.GetProcessesByName("UPSSetTool");
+                if (Processes.Length > 0)
                 {
-                    Process pro = OldPro[0];
+                    Process pro = Processes[0];
                     pro.CloseMainWindow();
                     pro.Kill();
                 }
@@ -196,7 +196,7 @@ namespace InstallClass
         /// <summary>
         /// Uninstall JaltemexService
         /// </summary>
-        private void UnistService()
+        private void UninstallService()
         {
             Process process = new Process();
             // Configure the process using the StartInfo properties.
@@ -211,9 +211,9 @@ namespace InstallClass
             try
             {
                 RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\microsoft\windows\currentversion\Run");
-                String value64 = (string)rk.GetValue("Jaltemex Power Guardian");
-                Int32 length = value64.LastIndexOf("\\");
-                path_InstallUtil = value64.Substring(0, length);
+                String RunValue = (string)rk.GetValue("Jaltemex Power Guardian");
+                Int32 length = RunValue.LastIndexOf("\\");
+                path_InstallUtil = RunValue.Substring(0, length);
 
             }
             catch{
