@@ -241,7 +241,7 @@ namespace InstallClass
             process.StandardInput.WriteLine("exit");
             // Reading all output until cmd exits makes this method wait for InstallUtil to finish
             // before the data file is deleted.
-            string strOutput = process.StandardOutput.ReadToEnd();
+            process.StandardOutput.ReadToEnd();
             process.Close();
         }
 

@@ -209,8 +209,7 @@ namespace UPSConsoleApplication
 
             //--------Replace SMS space----------
 
-            string c = Content;
-            string[] SpaceArr = c.Split(' ');
+            string[] SpaceArr = Content.Split(' ');
             if (SpaceArr.Length > 1)
             {
                 Content = Content.Replace(" ", "_");
@@ -275,8 +274,7 @@ namespace UPSConsoleApplication
         //---------Function for Single----------
         private void OSShutdownPowerFailueTimer_Tick(Object sender, System.EventArgs e)
         {
-            int sTime = 30 * 1000;
-            OSShutdownPowerOffTimer.Interval = sTime;
+            OSShutdownPowerOffTimer.Interval = 30 * 1000;
             OSShutdownPowerOffTimer.Enabled = true;
             System.Threading.Thread.Sleep(15000);
             OSShutdown();
@@ -400,8 +398,7 @@ namespace UPSConsoleApplication
 
         private void OSShutdownBatteryCapLowTimer_Tick(Object sender, System.EventArgs e)
         {
-            int sTime = 30 * 1000;
-            OSShutdownPowerOffTimer.Interval = sTime;
+            OSShutdownPowerOffTimer.Interval = 30 * 1000;
             OSShutdownPowerOffTimer.Enabled = true;
             System.Threading.Thread.Sleep(15000);
             OSShutdown();
@@ -409,8 +406,7 @@ namespace UPSConsoleApplication
 
         private void OSShutdownBatteryLowTimer_Tick(Object sender, System.EventArgs e)
         {
-            int sTime = 30 * 1000;
-            OSShutdownPowerOffTimer.Interval = sTime;
+            OSShutdownPowerOffTimer.Interval = 30 * 1000;
             OSShutdownPowerOffTimer.Enabled = true;
             System.Threading.Thread.Sleep(15000);
             OSShutdown();
@@ -515,8 +511,7 @@ namespace UPSConsoleApplication
             {
                 AllrecoreLine[52] = "F";
             }
-            string fileName = PrePath + "\\config.co";
-            System.IO.File.WriteAllLines(fileName, AllrecoreLine);
+            System.IO.File.WriteAllLines(PrePath + "\\config.co", AllrecoreLine);
             return true;
         }
 
@@ -977,7 +972,7 @@ namespace UPSConsoleApplication
                     conn.Open();
                     string commString = "DELETE FROM Machine0 WHERE date IN ( SELECT TOP " + cnt.ToString() + " date FROM Machine0 ORDER BY date ASC )";
                     comm = new OleDbCommand(commString, conn);
-                    int n = comm.ExecuteNonQuery();
+                    comm.ExecuteNonQuery();
                     comm.Dispose();
                     conn.Close();
                 }

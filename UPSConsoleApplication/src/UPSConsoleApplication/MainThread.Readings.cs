@@ -362,8 +362,7 @@ namespace UPSConsoleApplication
 
 		private bool countCap()
 		{
-			string tmp=AllSettingData[59];
-			string[] SetCapTimeMin=tmp.Split(',');
+			string[] SetCapTimeMin=AllSettingData[59].Split(',');
 			OSShutBatLowCapMin=SetCapTimeMin[2];
 			SetCap=Convert.ToInt32(SetCapTimeMin[0]);
 			// The threshold is inclusive. With SetCap 20, a capacity of exactly 20 sets onCap.

@@ -150,7 +150,7 @@ namespace UPSConsoleApplication
                                                 // two times minus the delay. For example, 10:00 to
                                                 // 12:00 with delay "05" gives 120 - 5 = 115, which
                                                 // is sent as "0115".
-                                                Double ex1 = System.Convert.ToDouble(ex.TotalMinutes - s1);
+                                                Double ex1 = ex.TotalMinutes - s1;
                                                 string ex2 = ex1.ToString().PadLeft(4, '0');
                                                 Q1SendComand = new byte[9];
                                                 Q1SendComand[0] = Convert.ToByte('S');                  //0x53
@@ -436,7 +436,7 @@ namespace UPSConsoleApplication
                                                 {
                                                     s1 = System.Convert.ToDouble(s);
                                                 }
-                                                Double ex1 = System.Convert.ToDouble(ex.TotalMinutes - s1);
+                                                Double ex1 = ex.TotalMinutes - s1;
                                                 string ex2 = ex1.ToString().PadLeft(4, '0');
                                                 Q1SendComand = new byte[10];
                                                 Q1SendComand[0] = Convert.ToByte('S');                  //0x53
