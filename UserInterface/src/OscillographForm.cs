@@ -1304,7 +1304,7 @@ namespace UserInterface
 
             Graphics g100 = Graphics.FromImage(image100);
             p = new Pen(Color.Blue, 3);
-            g100.DrawLine(p, (int)Convert.ToInt16(1f * ff), (int)Convert.ToInt16(8f * ff), (int)Convert.ToInt16(20f * ff), (int)Convert.ToInt16(8f * ff));
+            g100.DrawLine(p, Convert.ToInt16(1f * ff), Convert.ToInt16(8f * ff), Convert.ToInt16(20f * ff), Convert.ToInt16(8f * ff));
 
             pictureBox2.Image = image100;
         }
@@ -1325,7 +1325,7 @@ namespace UserInterface
 
             Graphics g100 = Graphics.FromImage(image100);
             p = new Pen(Color.Red, 3);
-            g100.DrawLine(p, (int)Convert.ToInt16(1f * ff), (int)Convert.ToInt16(8f * ff), (int)Convert.ToInt16(20f * ff), (int)Convert.ToInt16(8f * ff));
+            g100.DrawLine(p, Convert.ToInt16(1f * ff), Convert.ToInt16(8f * ff), Convert.ToInt16(20f * ff), Convert.ToInt16(8f * ff));
 
             pictureBox3.Image = image100;
         }
@@ -1345,7 +1345,7 @@ namespace UserInterface
 
             Graphics g100 = Graphics.FromImage(image100);
             p = new Pen(Color.Green, 3);
-            g100.DrawLine(p, (int)Convert.ToInt16(1f * ff), (int)Convert.ToInt16(8f * ff), (int)Convert.ToInt16(20f * ff), (int)Convert.ToInt16(8f * ff));
+            g100.DrawLine(p, Convert.ToInt16(1f * ff), Convert.ToInt16(8f * ff), Convert.ToInt16(20f * ff), Convert.ToInt16(8f * ff));
 
             pictureBox4.Image = image100;
         }
@@ -1365,7 +1365,7 @@ namespace UserInterface
 
             Graphics g100 = Graphics.FromImage(image100);
             p = new Pen(Color.Purple, 3);
-            g100.DrawLine(p, (int)Convert.ToInt16(1f * ff), (int)Convert.ToInt16(8f * ff), (int)Convert.ToInt16(20f * ff), (int)Convert.ToInt16(8f * ff));
+            g100.DrawLine(p, Convert.ToInt16(1f * ff), Convert.ToInt16(8f * ff), Convert.ToInt16(20f * ff), Convert.ToInt16(8f * ff));
 
             pictureBox5.Image = image100;
         }
