@@ -27,8 +27,8 @@ namespace InstallClass
         private void Installer1_BeforeUninstall(object sender, InstallEventArgs e)
         { 
             // Runs the removal steps in a fixed order: stop the tools, remove the service, delete
-            // the data file, remove the firewall rule, remove the startup entry. Each case sets Step
-            // to the next step, and case 3 ends the loop.
+            // the data file, remove the firewall rule, remove the startup entry. Each case sets
+            // Step to the next step, and case 3 ends the loop.
             int Step = 1;
             bool Running = true;
             while (Running)

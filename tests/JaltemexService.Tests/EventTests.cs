@@ -6,8 +6,8 @@ using Xunit;
 namespace JaltemexService.Tests
 {
     /// <summary>
-    /// What PollTimer_Tick makes of the UPS's changes: events, mail, SMS, computer and UPS shutdown, and
-    /// the GUI client's commands; the service run as the README starts it, with the UPS stand-in.
+    /// What PollTimer_Tick makes of the UPS's changes: events, mail, SMS, computer and UPS shutdown,
+    /// and the GUI client's commands; the service run as the README starts it, with the UPS stand-in.
     /// </summary>
     public class EventTests
     {

@@ -31,8 +31,8 @@ namespace UPSConsoleApplication.Net
     }
 
     /// <summary>
-    /// One GUI client. Its last command stays in GUIRequest until MainThread takes it; ConnectCorrect
-    /// is true while a GUI client is connected.
+    /// One GUI client. Its last command stays in GUIRequest until MainThread takes it;
+    /// ConnectCorrect is true while a GUI client is connected.
     /// </summary>
     public class SocketServerOneTcpUser : TcpLink
     {

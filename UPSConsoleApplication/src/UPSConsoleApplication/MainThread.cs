@@ -337,8 +337,8 @@ namespace UPSConsoleApplication
             #endregion P2P Socket
              
             #region PollTimer, ScheduleTimer
-            // With AutoReset false, PollTimer fires once 600 ms after manage starts; any repeat depends
-            // on PollTimer_Tick restarting it.
+            // With AutoReset false, PollTimer fires once 600 ms after manage starts; any repeat
+            // depends on PollTimer_Tick restarting it.
             PollTimer.Interval = 600;
             PollTimer.Elapsed += new ElapsedEventHandler(PollTimer_Tick);
             // Setting Enabled before AutoReset works because the first tick is 600 ms away, long
